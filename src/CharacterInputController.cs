@@ -285,6 +285,10 @@ public partial class CharacterInputController : MonoBehaviour {
                 InventoryGUI.Instance.ChangeObject(3);
             }
         }   
+        if (Input.GetKeyDown(KeyCode.Plus))
+        {
+            MapEditor.Show();
+        }
     
         if (!InventoryGUI.showInventory && !HelpGUI.showHelp && !ScreenShotGUI.Instance.enabled && !MapEditor.pausePlayer)
         {

@@ -170,7 +170,7 @@ public class InventoryGUI : MonoBehaviour
         GUI.depth = 10;
 		GameSetup.RedimensionarGUI();
 
-		if (CharacterInputController.state == CharacterInputController.GameState.playing && showInventory)
+		if (CharacterInputController.state == CharacterInputController.GameState.running && showInventory)
 			DrawInventory();
 
         if (CharacterInputController.state != CharacterInputController.GameState.load)

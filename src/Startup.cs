@@ -19,6 +19,10 @@ public class Startup : MonoBehaviour {
             showDialogLike = true;
             Analitycs.EnviarPantalla("MostroLike");
         }
+        else if (times > 2 && !PlayerPrefs.HasKey("RateShowed"))
+        {
+            showDialogRate = true;
+        }
         times++;
         PlayerPrefs.SetInt("CantidadInicios", times);
        

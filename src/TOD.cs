@@ -1,0 +1,52 @@
+using UnityEngine;
+
+/// <summary>
+/// Time of day: the hour (0..24) runs on while the game runs, a whole day in duracionDia real
+/// seconds. Day is from 6 to 18.
+/// </summary>
+public class TOD : MonoBehaviour {
+    public static TOD Instance;
+
+    public static float hora = MANANA;
+
+    const float MANANA = 7f;
+    const float AMANECER = 6f;
+    const float ANOCHECER = 18f;
+
+    public float duracionDia = 300f;
+    public bool siempreDeDia;
+    // Optional: the sun, dimmed at night.
+    public Light sol;
+
+    void Awake() {
+        Instance = this;
+    }
+
+    void Update() {
+        if (siempreDeDia) {
+            if (!EsDeDia()) {
+                HacerDeDia();
+            }
+        } else {
+            hora += Time.deltaTime * 24f / duracionDia;
+            if (hora >= 24f) {
+                hora -= 24f;
+            }
+        }
+        if (sol != null) {
+            sol.intensity = EsDeDia() ? 1f : 0.2f;
+        }
+    }
+
+    public static bool EsDeDia() {
+        return hora >= AMANECER && hora < ANOCHECER;
+    }
+
+    public static void HacerDeDia() {
+        hora = MANANA;
+    }
+
+    public static void CambiarHorario(float nuevaHora) {
+        hora = nuevaHora;
+    }
+}

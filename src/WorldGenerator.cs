@@ -1,0 +1,86 @@
+using System.Collections.Generic;
+using System.Threading;
+using ThreadUnity;
+using UnityEngine;
+
+/// <summary>
+/// Loads the world on its own thread: chunks, terrain or saved blocks, light, meshes, and then the
+/// player. The Game scene waits on the flags of this class, TerrainGenerator and MapVersionTransform.
+/// </summary>
+public static class WorldGenerator {
+    public struct WorldSize {
+        public int x;
+        public int y;
+
+        public WorldSize(int x, int y) {
+            this.x = x;
+            this.y = y;
+        }
+    }
+
+    // Small, medium and large, in blocks; the menu indexes them with 0, 1 and 2.
+    public static WorldSize[] worldSizes = { new WorldSize(32, 32), new WorldSize(64, 64), new WorldSize(128, 128) };
+
+    public static int SizeX = 64;
+    public static int SizeZ = 64;
+
+    public static bool worldComplete;
+    public static bool ExecuteBuildingThread;
+
+    /// <summary>
+    /// Called by Map.Start on the main thread.
+    /// </summary>
+    public static void StartLoading() {
+        worldComplete = false;
+        ExecuteBuildingThread = true;
+        TerrainGenerator.noiseSaved = false;
+        TerrainGenerator.finishSaveLoadWorld = false;
+        TerrainGenerator.worldCompletePerc = 0;
+        TerrainGenerator.worldCompleteTotal = 0;
+        MapVersionTransform.Complete = false;
+        MapVersionTransform.filesPercent = 0;
+
+        Thread thread = ThreadsManager.StartThread(LoadWorld, ThreadPriority.Normal, true);
+        // A thread left waiting on the main thread must not keep the process alive.
+        thread.IsBackground = true;
+    }
+
+    static void LoadWorld() {
+        Map.Instance.CreateChunks();
+
+        if (TerrainGenerator.newMap) {
+            TerrainGenerator.Generate();
+        } else {
+            TerrainGenerator.Load();
+        }
+
+        MapVersionTransform.Check();
+
+        Map.Instance.ComputeAllLight();
+
+        List<Chunk> chunks = new List<Chunk>(Map.Instance.GetChunks());
+        TerrainGenerator.worldCompleteTotal = chunks.Count;
+        foreach (Chunk chunk in chunks) {
+            if (!ExecuteBuildingThread) {
+                return;
+            }
+            chunk.Build();
+            TerrainGenerator.worldCompletePerc++;
+        }
+
+        // The player is placed before worldComplete is set, so play never starts at the old place.
+        if (TerrainGenerator.newMap) {
+            Vector3 position = TerrainGenerator.GetGroundPosition();
+            ThreadsManager.ExecInMainThread(delegate() {
+                CharacterInputController.charTransform.position = position;
+                CharacterInputController.charTransform.rotation = Quaternion.identity;
+            });
+        } else {
+            ThreadsManager.ExecInMainThread(delegate() {
+                CharacterInputController.Instance.ReadPosition();
+            });
+        }
+
+        worldComplete = true;
+    }
+}

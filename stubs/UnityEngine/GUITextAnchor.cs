@@ -1,0 +1,14 @@
+// Stand-in for Unity's TextAnchor: where a GUIStyle places its text.
+namespace UnityEngine {
+    public enum TextAnchor {
+        UpperLeft,
+        UpperCenter,
+        UpperRight,
+        MiddleLeft,
+        MiddleCenter,
+        MiddleRight,
+        LowerLeft,
+        LowerCenter,
+        LowerRight
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for Unity's RaycastHit: what Physics.Raycast found (filled in by Physics).
+namespace UnityEngine {
+    public struct RaycastHit {
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Collider collider { get; set; }
+        public Transform transform { get; set; }
+    }
+}
