@@ -16,7 +16,7 @@ public static class Program
     // Last point of each finger, so "touch ID up" ends where the finger was.
     static Dictionary<int, Vector2> fingers = new Dictionary<int, Vector2>();
 
-    public static int Main()
+    public static void Main()
     {
         Scenes.RegisterAll();
         SceneManager.LoadScene(0);
@@ -46,7 +46,6 @@ public static class Program
         Console.Out.Flush();
         // The world's loading thread may still be running; ending the process ends it, as quitting does on the phone.
         Environment.Exit(0);
-        return 0;
     }
 
     static bool Run(string line)

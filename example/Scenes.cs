@@ -136,7 +136,8 @@ public static class Scenes
         lookBody.rotateTouchPad = rotate;
         lookCamera.rotateTouchPad = rotate;
 
-        InventoryGUI inventory = new GameObject("InventoryGUI").AddComponent<InventoryGUI>();
+        // Under the gui object too: it wakes when the world has loaded.
+        InventoryGUI inventory = Child(gui, "InventoryGUI").AddComponent<InventoryGUI>();
         inventory.jumpButton = jumpButton;
         inventory.joystick = joystick;
         inventory.verticalScroll = new GUISkin();
