@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Time of day: the hour (0..24) runs on while the game runs, a whole day in duracionDia real
-/// seconds. Day is from 6 to 18.
+/// Time of day: the hour (0..24) runs on while the game is played (not while loading or paused),
+/// a whole day in duracionDia real seconds. Day is from 6 to 18.
 /// </summary>
 public class TOD : MonoBehaviour {
     public static TOD Instance;
@@ -27,7 +27,7 @@ public class TOD : MonoBehaviour {
             if (!EsDeDia()) {
                 HacerDeDia();
             }
-        } else {
+        } else if (GameStateManager.manager != null && GameStateManager.manager.IsPlaying) {
             hora += Time.deltaTime * 24f / duracionDia;
             if (hora >= 24f) {
                 hora -= 24f;

@@ -48,6 +48,35 @@ public static class GameHarness
         Engine.Frames(2);
     }
 
+    /// <summary>Creates a new world of that size from the menu, as a player does, and waits until play starts.</summary>
+    public static void NewWorld(int size = 0, string dataPath = null)
+    {
+        Launch(dataPath);
+        ClickButton(LanguageSet.GetText(EnumWords.Play));
+        ClickButton(LanguageSet.GetText(EnumWords.New));
+        ClickButton(LanguageSet.GetText(size == 0 ? EnumWords.Small : size == 1 ? EnumWords.Medium : EnumWords.Large));
+        ClickButton(LanguageSet.GetText(EnumWords.Create));
+        WaitForPlay();
+    }
+
+    /// <summary>Runs frames until the world has loaded and play runs, then closes the first-play help.</summary>
+    public static void WaitForPlay()
+    {
+        WaitUntil(() => CharacterInputController.state == CharacterInputController.GameState.running);
+        if (HelpGUI.showHelp) ClickButton("Close");
+    }
+
+    public static void WaitUntil(Func<bool> condition, int seconds = 60)
+    {
+        var watch = System.Diagnostics.Stopwatch.StartNew();
+        while (!condition())
+        {
+            if (watch.Elapsed.TotalSeconds > seconds) throw new TimeoutException("the game did not get there in time");
+            Engine.Frame();
+            Thread.Sleep(0);
+        }
+    }
+
     public static string NewDataFolder()
     {
         string path = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
