@@ -61,10 +61,18 @@ public static class Prefabs
         }
     }
 
+    // What stands in its cell is struck by the camera's rays (a tap opens a door, a held finger digs it);
+    // what hangs on a face is reached through the face it hangs on.
+    static readonly string[] Struck = { "Door", "FenceDoor", "Fence", "Bed", "GrowingTree", "PrefabExtension" };
+
     static void Block(string name, Action<GameObject> parts)
     {
         Engine.RegisterPrefab(name, () => {
             GameObject go = Model(name);
+            if (Array.IndexOf(Struck, name) >= 0)
+            {
+                go.AddComponent<MeshCollider>().sharedMesh = go.GetComponent<MeshFilter>().sharedMesh;
+            }
             parts(go);
             return go;
         });

@@ -58,7 +58,12 @@ public static class Program
         {
             case "frames":
                 if (w.Length != 2 || !int.TryParse(w[1], out n) || n < 0) return false;
-                Engine.Frames(n);
+                // A phone's frames take time, in which the world's loading thread does its part.
+                for (int i = 0; i < n; i++)
+                {
+                    Engine.Frame();
+                    System.Threading.Thread.Sleep(1);
+                }
                 return true;
             case "key":
                 if (w.Length != 2 || !ParseKey(w[1], out key)) return false;

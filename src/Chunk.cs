@@ -71,8 +71,10 @@ public class Chunk {
             }
 
             foreach (BlockData data in blocks) {
-                if (data.associatedObject != null) {
+                if (data.associatedObject != null && !data.associatedObject.activeSelf) {
                     data.associatedObject.SetActive(true);
+                    // Made inactive, the prefab could not take the light of its cell until now.
+                    data.associatedObject.GetComponent<Prefab>().OnBuild(new Vector3i(data.associatedObject.transform.position), data.GetDirection());
                 }
             }
         }, true);

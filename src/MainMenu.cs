@@ -308,6 +308,7 @@ public class MainMenu : MonoBehaviour {
                                 string templateName = GetTemplateFolderName(selectedTemplateIndex);
                                 selectedWorld = 0;
                                 templateDownloaded = false;
+                                TerrainGenerator.newMap = false;
                                 downloadFileAsync(url, GameSetup.SDCardPath + templatesPath + templateName + ".zip");
                                 currentScreen = eScreen.DownloadingTemplate;
                             }
@@ -543,7 +544,7 @@ public class MainMenu : MonoBehaviour {
 
         WWW www = new WWW(url);
         yield return www;
-        jsonString = www.text;
+        if (www.error == null) jsonString = www.text;
     }
 
     void downloadFileAsync(string url, string path)

@@ -303,7 +303,8 @@ public class MapEditor : MonoBehaviour
 							
 							
 						
-    					data = new BlockData(builder.GetSelectedBlock(), bPos, dir);
+    					if(!remove)
+    						data = new BlockData(builder.GetSelectedBlock(), bPos, dir);
     					ReplaceBlock(data, bPos, remove);
     				}
     			}

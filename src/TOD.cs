@@ -20,6 +20,8 @@ public class TOD : MonoBehaviour {
 
     void Awake() {
         Instance = this;
+        // The pause menu's "always day" of this world, as it keeps it.
+        siempreDeDia = PlayerPrefs.GetInt(MainMenu.savePath, 0) == 1;
     }
 
     void Update() {

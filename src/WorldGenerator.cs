@@ -47,6 +47,9 @@ public static class WorldGenerator {
 
     static void LoadWorld() {
         Map.Instance.CreateChunks();
+        // The total is known first, so every stage of the loading screen has its label.
+        List<Chunk> chunks = new List<Chunk>(Map.Instance.GetChunks());
+        TerrainGenerator.worldCompleteTotal = chunks.Count;
 
         if (TerrainGenerator.newMap) {
             TerrainGenerator.Generate();
@@ -58,8 +61,6 @@ public static class WorldGenerator {
 
         Map.Instance.ComputeAllLight();
 
-        List<Chunk> chunks = new List<Chunk>(Map.Instance.GetChunks());
-        TerrainGenerator.worldCompleteTotal = chunks.Count;
         foreach (Chunk chunk in chunks) {
             if (!ExecuteBuildingThread) {
                 return;

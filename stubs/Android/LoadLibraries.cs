@@ -109,7 +109,7 @@ public class LoadLibraries
 
     /// <summary>
     /// At start the phone tells GameSetup where the game's files live: "" means
-    /// Application.persistentDataPath. Done for each new GameSetup object, so a game started
+    /// Application.persistentDataPath, where the exported folder is made. Done for each new GameSetup object, so a game started
     /// again (or a test after Engine.Reset) is told too.
     /// </summary>
     void AvisarInicio()
@@ -119,6 +119,8 @@ public class LoadLibraries
         {
             gameSetupAvisado = gameSetup;
             gameSetup.SendMessage("SetSDCardPath", "");
+            // The game's folder for exported regions, as the installed app has it.
+            System.IO.Directory.CreateDirectory(Application.persistentDataPath + "/MineBuild/exported/");
         }
     }
 }
