@@ -17,7 +17,8 @@ public static class MapVersionTransform {
         if (version != VERSION) {
             Debug.Log("Map version '" + version + "' has no transform; the world is loaded as it is");
         }
-        filesPercent = 100;
+        // Complete first: the loading screen must not show a full bar before the chunks are built.
         Complete = true;
+        filesPercent = 100;
     }
 }

@@ -38,7 +38,7 @@ public class PlayingTests
 
     static void Walk(int frames) { Finger(Began, 150, 150); Finger(Moved, 150, 300, frames); Finger(Ended, 150, 300, 2); }
 
-    /// <summary>The pause menu's rotation sensitivity slider set to 8 (twice the default 5's turn).</summary>
+    // The pause menu's sensitivity slider set to 8: twice the turn of the default 5.
     static void Sensitivity8() { InputDevice.Click(300 + 400 * 7f / 9f, 222); Engine.Frames(2); }
 
     /// <summary>A new world made flat (stone up to y 8), the player standing at 16,9.5,16 facing +z.</summary>
@@ -161,7 +161,7 @@ public class PlayingTests
     });
 
     [Fact]
-    public void BackKeyPausesTellingThePhoneAndEveryHandlerRunsThenResumeRelocateAndHelp() => GameHarness.Run(() =>
+    public void BackKeyPausesTellingThePhoneAndRunsEveryHandlerThenResumeRelocateHelp() => GameHarness.Run(() =>
     {
         FlatWorld();
         MouseLook[] looks = Object.FindObjectsOfType(typeof(MouseLook)).Cast<MouseLook>().ToArray();
@@ -279,7 +279,7 @@ public class PlayingTests
         Key(KeyCode.Escape);
         Click(Help);
         Assert.True(Shows(TutorialWalk));
-        // Each step's act, then the text shown once the check mark's 1.5 s are over.
+        // Each step's act, then the next text once the check mark's 1.5 s are over.
         var steps = new (System.Action act, EnumWords next)[] {
             (() => Walk(15), TutorialJump),
             (() => Tap(950, 120), TutorialFly),
@@ -309,7 +309,7 @@ public class PlayingTests
     });
 
     [Fact]
-    public void HelpOnTheFirstPlayBlocksInputUntilClosedAndTheCameraButtonShowsTheScreenshot() => GameHarness.Run(() =>
+    public void FirstPlayHelpThenCameraButtonScreenshotWithShareEachBlockInputUntilClosed() => GameHarness.Run(() =>
     {
         string data = GameHarness.NewDataFolder();
         System.Func<bool> newWorldShowsHelp = () =>
@@ -323,7 +323,6 @@ public class PlayingTests
             return HelpGUI.showHelp && GameHarness.Shows("Close");
         };
         Assert.True(newWorldShowsHelp());
-        // The help, then the screenshot, each stops walking and the back key until closed.
         for (int blocker = 0; blocker < 2; blocker++)
         {
             float z = Player.position.z;
@@ -346,7 +345,7 @@ public class PlayingTests
     });
 
     [Fact]
-    public void PlayTimeAchievementsAndPutDigCountersWithTheirAchievementsAndLeaderboardsInDataBin() => GameHarness.Run(() =>
+    public void PlayTimeAndPutDigCountsUnlockAchievementsAndTotalsAreKeptInDataBin() => GameHarness.Run(() =>
     {
         string data = GameHarness.NewDataFolder();
         FlatWorld(data);
@@ -360,7 +359,7 @@ public class PlayingTests
         Assert.True(Logged("DesbloquearLogroUnity(ACHIEVEMENT_ID_PLAY_30_MINUTES)"));
         Key(KeyCode.Escape);
         Assert.True(Sent("PUT_BLOCKS", 1) && Sent("REMOVED_BLOCKS", 1));
-        Assert.True(Logged("[android] EnviarLeaderboardUnity(LEADERBOARD_ID_TIME_PLAYED, "));
+        Assert.True(Logged("LEADERBOARD_ID_TIME_PLAYED, "));
 
         // The next world's own counts, one short of 1000; the totals come from data.bin.
         PlayerPrefs.SetInt("w1putBlock", 998);

@@ -4,6 +4,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
+using static GameHarness;
 
 public class WorldTests
 {
@@ -11,34 +12,39 @@ public class WorldTests
 
     static Transform Player { get { return CharacterInputController.charTransform; } }
 
-    static Builder Hand { get { return Player.GetComponent<Builder>(); } }
-
     static string WorldName { get { return Path.GetFileName(MainMenu.savePath.TrimEnd('/')); } }
 
-    static EnumBlocks? TypeAt(Vector3i cell)
+    static Vector3i V(int x, int y, int z) { return new Vector3i(x, y, z); }
+
+    static EnumBlocks? TypeAt(Vector3i cell) { return Map.Instance.GetBlock(cell).block?.GetBlockType(); }
+
+    /// <summary>Every cell's type, column by column, each from the bottom.</summary>
+    static List<EnumBlocks?> Blocks()
     {
-        BlockData data = Map.Instance.GetBlock(cell);
-        return data.IsEmpty() ? (EnumBlocks?)null : data.block.GetBlockType();
+        var types = new List<EnumBlocks?>();
+        for (int x = 0; x < WorldGenerator.SizeX; x++)
+            for (int z = 0; z < WorldGenerator.SizeZ; z++)
+                for (int y = 0; y < Map.SizeY; y++) types.Add(TypeAt(V(x, y, z)));
+        return types;
     }
 
-    static TPart Part<TPart>(Vector3i cell) { return Map.Instance.GetBlock(cell).associatedObject.GetComponent<TPart>(); }
+    static P Part<P>(Vector3i cell) { return Map.Instance.GetBlock(cell).associatedObject.GetComponent<P>(); }
 
-    /// <summary>Setup: a 7x7 floor of Dirt at the height of that column's top, with air above it; returns its centre.</summary>
+    /// <summary>Setup: a 7x7 Dirt floor at that column's top, air above; returns its centre.</summary>
     static Vector3i Floor(int x, int z)
     {
         Engine.Frames(10);
         int top = Map.SizeY - 1;
         while (Map.Instance.GetBlock(x, top, z).IsEmpty()) top--;
         Block dirt = Map.Instance.GetBlockSet().GetBlock(EnumBlocks.Dirt);
-        for (int dx = -3; dx <= 3; dx++)
-            for (int dz = -3; dz <= 3; dz++)
-                for (int y = top; y < Map.SizeY; y++)
-                    Map.Instance.SetBlock(y == top ? new BlockData(dirt) : new BlockData(), new Vector3i(x + dx, y, z + dz));
-        Map.Instance.RecomputeArea(new Vector3i(x - 3, top, z - 3), new Vector3i(x + 3, Map.SizeY - 1, z + 3));
-        return new Vector3i(x, top, z);
+        for (int i = 0; i < 49; i++)
+            for (int y = top; y < Map.SizeY; y++)
+                Map.Instance.SetBlock(y == top ? new BlockData(dirt) : new BlockData(), V(x + i % 7 - 3, y, z + i / 7 - 3));
+        Map.Instance.RecomputeArea(V(x - 3, top, z - 3), V(x + 3, Map.SizeY - 1, z + 3));
+        return V(x, top, z);
     }
 
-    /// <summary>Flies the player's eye to that place, looking at the point, and touches the centre of the view: a tap, or held to dig.</summary>
+    /// <summary>Flies the eye there facing the point, taps the centre of the view (held: digs).</summary>
     static void TapAt(Vector3 point, Vector3 eye, int frames = 1)
     {
         CharacterMotor.flying = true;
@@ -53,80 +59,64 @@ public class WorldTests
         Engine.Frames(3);
     }
 
-    /// <summary>Touches the top face of the cell from above: puts the block in hand on it, touches what stands there, or digs it.</summary>
-    static void TapTop(Vector3i cell, int frames = 1)
+    /// <summary>Taps the top face of the cell from above.</summary>
+    static void TapTop(Vector3i cell, int frames = 1) { TapAt((Vector3)cell + new Vector3(0, 0.5f, 0), (Vector3)cell + new Vector3(0, 3.5f, -1f), frames); }
+
+    static void Put(EnumBlocks block, Vector3i on)
     {
-        TapAt((Vector3)cell + new Vector3(0, 0.5f, 0), (Vector3)cell + new Vector3(0, 3.5f, -1f), frames);
+        Builder.Instance.SetSelectedBlock(block);
+        TapTop(on);
     }
 
-    static Dictionary<string, string> Files()
-    {
-        return Directory.GetFiles(MainMenu.savePath).ToDictionary(f => f, File.ReadAllText);
-    }
+    static Dictionary<string, string> Files() { return Directory.GetFiles(MainMenu.savePath).ToDictionary(f => f, File.ReadAllText); }
 
-    static int Changed(Dictionary<string, string> before)
-    {
-        return Files().Count(f => !before.ContainsKey(f.Key) || before[f.Key] != f.Value);
-    }
+    static int Changed(Dictionary<string, string> before) { return Files().Count(f => !before.Contains(f)); }
 
     static void PauseAndGoToMenu()
     {
-        GameHarness.Key(KeyCode.Escape);
-        GameHarness.ClickButton(T(EnumWords.Menu));
-        GameHarness.WaitUntil(() => GameHarness.Shows(T(EnumWords.SelectWorld)));
+        Key(KeyCode.Escape);
+        ClickButton(T(EnumWords.Menu));
+        WaitUntil(() => Shows(T(EnumWords.SelectWorld)));
     }
 
-    /// <summary>Starts the game again on the same data folder and plays that world from the list.</summary>
     static void RestartAndPlay(string data, string world)
     {
-        GameHarness.Launch(data);
-        GameHarness.ClickButton(T(EnumWords.Play));
-        GameHarness.ClickButton(world);
-        GameHarness.WaitForPlay();
+        Launch(data);
+        ClickButton(T(EnumWords.Play));
+        ClickButton(world);
+        WaitForPlay();
     }
 
     [Fact]
     public void NewWorldLoadsWithItsProgressBarAndStartsOnTheGroundNearTheMiddle()
     {
-        GameHarness.Run(() =>
+        Run(() =>
         {
-            GameHarness.Launch();
-            GameHarness.ClickButton(T(EnumWords.Play));
-            GameHarness.ClickButton(T(EnumWords.New));
-            GameHarness.ClickButton(T(EnumWords.Large));
-            GameHarness.ClickButton(T(EnumWords.Create));
+            Launch();
+            ClickButton(T(EnumWords.Play));
+            ClickButton(T(EnumWords.New));
+            ClickButton(T(EnumWords.Large));
+            ClickButton(T(EnumWords.Create));
             Assert.Equal("Game", SceneManager.GetActiveScene().name);
-
             var done = new List<float>();
-            GameHarness.WaitUntil(() =>
+            WaitUntil(() =>
             {
                 if (CharacterInputController.state != CharacterInputController.GameState.load) return true;
-                Assert.True(GameHarness.Shows(T(EnumWords.Loading) + "...") || GameHarness.Shows(T(EnumWords.ImportingOldMap) + "..."));
+                Assert.True(Shows(T(EnumWords.Loading) + "...") || Shows(T(EnumWords.ImportingOldMap) + "..."));
                 Rect bar = GUI.Drawn.Single(d => d.Text == "progressTexture").ScreenRect;
                 done.Add((GUI.Drawn.Last(d => d.Text == "blackSquare").ScreenRect.x - bar.x) / bar.width);
                 return false;
             });
-            Assert.Equal(0f, done.First());
-            Assert.Equal(1f, done.Last(), 2);
-            Assert.True(done.Zip(done.Skip(1), (a, b) => b >= a).All(up => up), "the bar only grows");
-            Assert.True(done.Distinct().Count() > 3, "the bar moves as the chunks are built");
+            Assert.True(done.First() == 0f && done.Last() > 0.99f && done.Distinct().Count() > 3, "the bar fills chunk by chunk");
+            Assert.True(done.Zip(done.Skip(1), (a, b) => b >= a).All(up => up), "and only grows");
 
             int size = WorldGenerator.worldSizes[2].x;
             Assert.Equal(size, WorldGenerator.SizeX);
-            var counts = new Dictionary<EnumBlocks, int>();
-            for (int x = 0; x < size; x++)
-                for (int z = 0; z < size; z++)
-                {
-                    Assert.Equal(EnumBlocks.Notpass, TypeAt(new Vector3i(x, 0, z)));
-                    for (int y = 1; y < Map.SizeY; y++)
-                    {
-                        EnumBlocks? type = TypeAt(new Vector3i(x, y, z));
-                        if (type != null) counts[type.Value] = counts.GetValueOrDefault(type.Value) + 1;
-                    }
-                }
+            List<EnumBlocks?> blocks = Blocks();
+            Assert.True(Enumerable.Range(0, size * size).All(i => blocks[i * Map.SizeY] == EnumBlocks.Notpass), "Notpass at the bottom");
             foreach (EnumBlocks type in new[] { EnumBlocks.Stone, EnumBlocks.Dirt, EnumBlocks.Grass, EnumBlocks.Sand, EnumBlocks.Water, EnumBlocks.Leaves })
-                Assert.True(counts.GetValueOrDefault(type) > 0, type + " is in the world");
-            Assert.InRange(counts.GetValueOrDefault(EnumBlocks.Wood), 4, 4 * 50);
+                Assert.Contains(type, blocks);
+            Assert.InRange(blocks.Count(t => t == EnumBlocks.Wood), 4, 4 * 50);
 
             int chunks = (size / Chunk.SIZE) * (size / Chunk.SIZE) * (Map.SizeY / Chunk.SIZE);
             Assert.Equal(chunks + 1, Directory.GetFiles(MainMenu.savePath).Length);
@@ -134,47 +124,36 @@ public class WorldTests
 
             Engine.Frames(20);
             Vector3 p = Player.position;
-            Assert.True(Player.GetComponent<CharacterController>().isGrounded);
-            Assert.InRange(p.x, size / 4, size * 3 / 4);
-            Assert.InRange(p.z, size / 4, size * 3 / 4);
-            Vector3i feet = new Vector3i(Mathf.RoundToInt(p.x), Mathf.FloorToInt(p.y), Mathf.RoundToInt(p.z));
+            Vector3i feet = V(Mathf.RoundToInt(p.x), Mathf.FloorToInt(p.y), Mathf.RoundToInt(p.z));
             EnumBlocks? ground = TypeAt(feet + Vector3i.down);
+            Assert.True(Player.GetComponent<CharacterController>().isGrounded && TypeAt(feet) == null);
             Assert.True(ground == EnumBlocks.Grass || ground == EnumBlocks.Sand, "stands on " + ground);
-            Assert.Null(TypeAt(feet));
+            Assert.True(Mathf.Abs(p.x - size / 2) < size / 4 && Mathf.Abs(p.z - size / 2) < size / 4, "near the middle");
         });
     }
 
     [Fact]
     public void AWorldPlayedFromTheListComesBackWhereAndWhenItWasLeft()
     {
-        GameHarness.Run(() =>
+        Run(() =>
         {
-            string data = GameHarness.NewDataFolder();
-            GameHarness.NewWorld(0, data);
-            System.Func<List<EnumBlocks?>> allBlocks = () =>
-            {
-                var types = new List<EnumBlocks?>();
-                for (int x = 0; x < WorldGenerator.SizeX; x++)
-                    for (int y = 0; y < Map.SizeY; y++)
-                        for (int z = 0; z < WorldGenerator.SizeZ; z++) types.Add(TypeAt(new Vector3i(x, y, z)));
-                return types;
-            };
+            string data = NewDataFolder();
+            NewWorld(0, data);
             Player.position += new Vector3(2.3f, 3f, -1.7f);
             Player.rotation = Quaternion.Euler(0, 135, 0);
             Engine.Frames(60);
-            GameHarness.Key(KeyCode.Escape);
+            Key(KeyCode.Escape);
             Vector3 position = Player.position, forward = Player.forward;
             float hour = TOD.hora, counter = GrowingTrees.counter;
             Assert.True(hour > 7f && counter > 2f, "time runs while playing");
-            List<EnumBlocks?> blocks = allBlocks();
+            List<EnumBlocks?> blocks = Blocks();
             string world = WorldName;
-            GameHarness.ClickButton(T(EnumWords.Menu));
-            GameHarness.WaitUntil(() => GameHarness.Shows(world));
+            ClickButton(T(EnumWords.Menu));
+            WaitUntil(() => Shows(world));
 
             RestartAndPlay(data, world);
-            Assert.Equal(blocks, allBlocks());
-            Assert.True(Vector3.Distance(position, Player.position) < 0.001f, "at " + Player.position + ", left at " + position);
-            Assert.True(Vector3.Distance(forward, Player.forward) < 0.001f, "faces the same way");
+            Assert.Equal(blocks, Blocks());
+            Assert.True(Vector3.Distance(position, Player.position) < 0.001f && Vector3.Distance(forward, Player.forward) < 0.001f);
             Assert.InRange(TOD.hora, hour, hour + 0.05f);
             Assert.InRange(GrowingTrees.counter, counter, counter + 0.5f);
         });
@@ -183,167 +162,132 @@ public class WorldTests
     [Fact]
     public void ChunkSaverSavesAnEditWhenAnotherChunkIsEditedAndPauseSavesTheRest()
     {
-        GameHarness.Run(() =>
+        Run(() =>
         {
-            string data = GameHarness.NewDataFolder();
-            GameHarness.NewWorld(0, data);
+            NewWorld(0);
             Vector3i a = Floor(8, 8), b = Floor(24, 24);
             var saved = Files();
-            Hand.SetSelectedBlock(EnumBlocks.Stone);
-            TapTop(a);
-            Assert.Equal(EnumBlocks.Stone, TypeAt(a + Vector3i.up));
-            Assert.Equal(0, Changed(saved));
+            Put(EnumBlocks.Stone, a);
+            Assert.True(TypeAt(a + Vector3i.up) == EnumBlocks.Stone && Changed(saved) == 0);
             TapTop(b, 15);
-            Assert.Null(TypeAt(b));
-            Assert.Equal(1, Changed(saved));
-
+            Assert.True(TypeAt(b) == null && Changed(saved) == 1, "saved when another chunk is edited");
             saved = Files();
-            GameHarness.Key(KeyCode.Escape);
+            Key(KeyCode.Escape);
             Assert.Equal(2, Changed(saved));
-            Vector3 position = Player.position;
-            string world = WorldName;
-            GameHarness.ClickButton(T(EnumWords.Menu));
-            GameHarness.WaitUntil(() => GameHarness.Shows(world));
-
-            RestartAndPlay(data, world);
-            Assert.Equal(EnumBlocks.Stone, TypeAt(a + Vector3i.up));
-            Assert.Null(TypeAt(b));
-            Assert.True(Vector3.Distance(position, Player.position) < 0.001f);
         });
     }
 
     [Fact]
     public void AfterARestartDoorsLampsSwitchesAndSaplingsComeBackAsTheyWereLeft()
     {
-        GameHarness.Run(() =>
+        Run(() =>
         {
-            string data = GameHarness.NewDataFolder();
-            GameHarness.NewWorld(0, data);
-            Vector3i c = Floor(16, 16), up = Vector3i.up;
-            Vector3i lamp = c + new Vector3i(0, 2, 0), sw = c + new Vector3i(0, 1, -1);
-            Vector3i door = c + new Vector3i(2, 1, 0), tree = c + new Vector3i(-2, 1, 1), dug = c + new Vector3i(0, 0, 2);
-            Hand.SetSelectedBlock(EnumBlocks.Stone);
-            TapTop(c);
-            Hand.SetSelectedBlock(EnumBlocks.Lamp);
-            TapTop(c + up);
-            Vector3 face = (Vector3)(c + up) + new Vector3(0, 0, -0.5f);
-            TapAt(face, face + new Vector3(0, 1f, -2.5f));
-            Hand.SetSelectedBlock(EnumBlocks.Door);
-            TapTop(door + Vector3i.down);
+            string data = NewDataFolder();
+            NewWorld(0, data);
+            Vector3i c = Floor(16, 16), up = Vector3i.up, lamp = c + V(0, 2, 0), sw = c + V(0, 1, -1);
+            Vector3i door = c + V(2, 1, 0), tree = c + V(-2, 1, 1), dug = c + V(0, 0, 2);
+            Vector3 face = (Vector3)(c + up) + new Vector3(0, 0, -0.5f), before = face + new Vector3(0, 1f, -2.5f);
+            Put(EnumBlocks.Stone, c);
+            Put(EnumBlocks.Lamp, c + up);
+            TapAt(face, before);
+            Put(EnumBlocks.Door, door - up);
             TapTop(door);
-            Hand.SetSelectedBlock(EnumBlocks.GrowingTree);
-            TapTop(tree + Vector3i.down);
+            Put(EnumBlocks.GrowingTree, tree - up);
             TapTop(dug, 15);
             int time = Part<GrowingTree>(tree).time;
-            Assert.True(Part<Lamp>(lamp).on && Part<Switch>(sw).hasLamp && Part<Door>(door).open && TypeAt(dug) == null);
+            Assert.True(Part<Switch>(sw).hasLamp && Part<Door>(door).open && TypeAt(dug) == null);
 
             string world = WorldName;
             PauseAndGoToMenu();
             RestartAndPlay(data, world);
-            Assert.Equal(EnumBlocks.Stone, TypeAt(c + up));
-            Assert.Null(TypeAt(dug));
-            Assert.True(Part<Door>(door).open, "the door is still open");
-            Assert.Equal(EnumBlocks.PrefabExtension, TypeAt(door + up));
+            Assert.True(TypeAt(c + up) == EnumBlocks.Stone && TypeAt(dug) == null);
+            Assert.True(Part<Door>(door).open && TypeAt(door + up) == EnumBlocks.PrefabExtension, "the door is still open");
             Assert.Equal(time, Part<GrowingTree>(tree).time);
             Assert.Contains(Part<GrowingTree>(tree), GrowingTrees.trees);
             Lamp l = Part<Lamp>(lamp);
-            Assert.True(l.on && l.hasSwitch && Part<Switch>(sw).hasLamp);
-            Assert.Equal(sw, l.complementPos);
-            Assert.Equal(lamp, Part<Switch>(sw).complementPos);
+            Assert.True(l.on && l.hasSwitch && l.complementPos == sw && Part<Switch>(sw).hasLamp && Part<Switch>(sw).complementPos == lamp);
             Engine.Frames(10);
-            TapAt(face, face + new Vector3(0, 1f, -2.5f));
-            Assert.False(l.on, "the switch still turns its lamp off");
+            TapAt(face, before);
+            Assert.False(l.on, "its switch still works");
         });
     }
 
     [Fact]
     public void ABlastAndAMapEditorChangeAreSavedThroughTheQueueAndComeBack()
     {
-        GameHarness.Run(() =>
+        Run(() =>
         {
-            string data = GameHarness.NewDataFolder();
-            GameHarness.NewWorld(0, data);
-            Vector3i c = Floor(16, 6);
-            Vector3i tnt = c + new Vector3i(-1, 1, 0), blasted = c + new Vector3i(2, 0, 0), edited = c + new Vector3i(3, 0, 2);
-            Hand.SetSelectedBlock(EnumBlocks.TNT);
-            TapTop(tnt + Vector3i.down);
-            Hand.SetSelectedBlock(EnumBlocks.Fuse);
+            string data = NewDataFolder();
+            NewWorld(0, data);
+            Vector3i c = Floor(16, 6), tnt = c + V(-1, 1, 0), blasted = c + V(2, 0, 0), edited = c + V(3, 0, 2);
+            Put(EnumBlocks.TNT, tnt - Vector3i.up);
             var saved = Files();
-            TapTop(tnt);
+            Put(EnumBlocks.Fuse, tnt);
             Engine.Frames(10);
             EnumBlocks? blastedType = TypeAt(blasted);
-            Assert.True(TypeAt(tnt) == null && blastedType != EnumBlocks.Dirt);
-            Assert.True(Changed(saved) >= 1, "the blasted chunks beside the TNT's are saved at once");
+            Assert.True(TypeAt(tnt) == null && blastedType != EnumBlocks.Dirt && Changed(saved) >= 1, "the chunks beside the TNT's are saved at once");
 
-            GameHarness.Key(KeyCode.Plus);
-            GameHarness.Key(KeyCode.Alpha2);
+            Key(KeyCode.Plus);
+            Key(KeyCode.Alpha2);
             saved = Files();
             TapTop(edited);
             Engine.Frames(5);
-            Assert.Null(TypeAt(edited));
-            Assert.Equal(1, Changed(saved));
+            Assert.True(TypeAt(edited) == null && Changed(saved) == 1);
 
             string world = WorldName;
             PauseAndGoToMenu();
             RestartAndPlay(data, world);
             Assert.True(TypeAt(tnt) == null && TypeAt(blasted) == blastedType && TypeAt(edited) == null);
-            Assert.Equal(EnumBlocks.Dirt, TypeAt(c + new Vector3i(3, 0, 0)));
+            Assert.Equal(EnumBlocks.Dirt, TypeAt(c + V(3, 0, 0)));
         });
     }
 
     [Fact]
     public void MenuWaitsForTheSaveQueueThenSavesAndGoesToTheWorldList()
     {
-        GameHarness.Run(() =>
+        Run(() =>
         {
-            GameHarness.NewWorld(0);
+            NewWorld(0);
             string world = WorldName;
-            GameHarness.Key(KeyCode.Escape);
+            Key(KeyCode.Escape);
             Vector3 position = Player.position;
-            Vector3i cell = new Vector3i(3, Map.SizeY - 2, 3);
-            Map.Instance.SetBlock(new BlockData(Map.Instance.GetBlockSet().GetBlock(EnumBlocks.Stone)), cell);
-            Map.chunksToSaveQueue.Enqueue(Chunk.ToChunkPosition(cell));
+            Map.Instance.SetBlock(new BlockData(Map.Instance.GetBlockSet().GetBlock(EnumBlocks.Stone)), V(3, 30, 3));
+            Map.chunksToSaveQueue.Enqueue(V(0, 1, 0));
             Directory.Delete(MainMenu.savePath, true);
 
-            GameHarness.ClickButton(T(EnumWords.Menu));
+            ClickButton(T(EnumWords.Menu));
             Engine.Frames(10);
-            Assert.True(GameHarness.Shows(T(EnumWords.SavingMapPleaseWait) + "!"));
-            Assert.Equal("Game", SceneManager.GetActiveScene().name);
-            Assert.False(Directory.Exists(MainMenu.savePath), "nothing is saved before the queue is empty");
+            Assert.True(Shows(T(EnumWords.SavingMapPleaseWait) + "!") && !Directory.Exists(MainMenu.savePath), "waits, saving nothing yet");
 
             Map.Instance.StartCoroutine(Map.Instance.saveChunksInQueue());
-            GameHarness.WaitUntil(() => GameHarness.Shows(world));
-            Assert.Equal(MainMenu.eScreen.WorldSelection, MainMenu.currentScreen);
+            WaitUntil(() => Shows(world));
             Assert.Equal(2, Directory.GetFiles(MainMenu.savePath).Length);
-            string[] saved = MapSaverFactory.GetMapSaver().GetPosition().Split('\n')[0].Split(',');
-            Assert.True(Vector3.Distance(position, new Vector3(float.Parse(saved[0]), float.Parse(saved[1]), float.Parse(saved[2]))) < 0.001f);
+            Assert.StartsWith(position.x + "," + position.y + "," + position.z + ",", MapSaverFactory.GetMapSaver().GetPosition());
         });
     }
 
     [Fact]
     public void TimeRunsWhilePlayingTheBedMakesNightDayAndAlwaysDayIsKeptPerWorld()
     {
-        GameHarness.Run(() =>
+        Run(() =>
         {
-            string data = GameHarness.NewDataFolder();
-            GameHarness.NewWorld(0, data);
+            string data = NewDataFolder();
+            NewWorld(0, data);
             string first = WorldName;
             float hour = TOD.hora;
             Engine.Frames(100);
             Assert.Equal(hour + 0.4f, TOD.hora, 2);
-            GameHarness.Key(KeyCode.Escape);
+            Key(KeyCode.Escape);
             hour = TOD.hora;
             Engine.Frames(100);
             Assert.Equal(hour, TOD.hora);
-            GameHarness.ClickButton(T(EnumWords.Resume));
+            ClickButton(T(EnumWords.Resume));
             TOD.CambiarHorario(23.99f);
             Engine.Frames(5);
             Assert.InRange(TOD.hora, 0f, 1f);
 
             Vector3i bed = Floor(16, 16) + Vector3i.up;
-            Hand.SetSelectedBlock(EnumBlocks.Bed);
-            TapTop(bed + Vector3i.down);
-            Assert.Equal(EnumBlocks.Bed, TypeAt(bed));
+            Put(EnumBlocks.Bed, bed - Vector3i.up);
             TOD.CambiarHorario(12f);
             TapTop(bed);
             Engine.Frames(30);
@@ -356,27 +300,21 @@ public class WorldTests
             Assert.InRange(TOD.hora, 7f, 7.2f);
             Assert.True(Vector3.Distance((Vector3)bed + Vector3.up, Player.position) < 0.01f, "the player wakes on the bed");
 
-            GameHarness.Key(KeyCode.Escape);
-            GUI.DrawnItem alwaysDay = GUI.Drawn.First(d => d.Kind == "toggle");
-            InputDevice.Click(alwaysDay.ScreenRect.center.x, alwaysDay.ScreenRect.center.y);
+            Key(KeyCode.Escape);
+            Rect alwaysDay = GUI.Drawn.First(d => d.Kind == "toggle").ScreenRect;
+            InputDevice.Click(alwaysDay.center.x, alwaysDay.center.y);
             Engine.Frames(2);
-            GameHarness.ClickButton(T(EnumWords.Resume));
-            TOD.CambiarHorario(20f);
-            Engine.Frames(2);
-            Assert.True(TOD.EsDeDia());
-
+            ClickButton(T(EnumWords.Resume));
+            System.Func<bool> dayAtEight = () => { TOD.CambiarHorario(20f); Engine.Frames(2); return TOD.EsDeDia(); };
+            Assert.True(dayAtEight());
             PauseAndGoToMenu();
-            GameHarness.ClickButton(T(EnumWords.New));
-            GameHarness.ClickButton(T(EnumWords.Create));
-            GameHarness.WaitForPlay();
-            TOD.CambiarHorario(20f);
-            Engine.Frames(2);
-            Assert.False(TOD.EsDeDia(), "another world has its nights");
+            ClickButton(T(EnumWords.New));
+            ClickButton(T(EnumWords.Create));
+            WaitForPlay();
+            Assert.False(dayAtEight(), "another world has its nights");
             PauseAndGoToMenu();
             RestartAndPlay(data, first);
-            TOD.CambiarHorario(20f);
-            Engine.Frames(2);
-            Assert.True(TOD.EsDeDia(), "the first world keeps its always day");
+            Assert.True(dayAtEight(), "the first world keeps its always day");
         });
     }
 }

@@ -81,6 +81,8 @@ namespace ThreadUnity
 
         public void ExecuteDispatch()
         {
+            // The call is in the list before its Init has set it; wait for it rather than run nothing.
+            while (dispatchCallClean == null && dispatchCallArg == null && dispatchCallArgReturn == null && dispatchCallReturn == null) Thread.Sleep(0);
             if (safeMode)
             {
                 try
