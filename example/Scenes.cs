@@ -62,8 +62,7 @@ public static class Scenes
         Map map = mapObject.AddComponent<Map>();
         map.ParentItems = Child(mapObject, "ParentItems");
 
-        TOD tod = new GameObject("TOD").AddComponent<TOD>();
-        tod.sol = new GameObject("Sun").AddComponent<Light>();
+        new GameObject("TOD").AddComponent<TOD>();
         new GameObject("GameStateManager").AddComponent<GameStateManager>();
         new GameObject("ScreenShotGUI").AddComponent<ScreenShotGUI>();
         new GameObject("HelpGUI").AddComponent<HelpGUI>();

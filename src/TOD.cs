@@ -15,8 +15,6 @@ public class TOD : MonoBehaviour {
 
     public float duracionDia = 300f;
     public bool siempreDeDia;
-    // Optional: the sun, dimmed at night.
-    public Light sol;
 
     void Awake() {
         Instance = this;
@@ -34,9 +32,6 @@ public class TOD : MonoBehaviour {
             if (hora >= 24f) {
                 hora -= 24f;
             }
-        }
-        if (sol != null) {
-            sol.intensity = EsDeDia() ? 1f : 0.2f;
         }
     }
 

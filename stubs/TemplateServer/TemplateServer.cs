@@ -40,10 +40,6 @@ public class TemplateServer {
         new Thread(Accept) { IsBackground = true }.Start();
     }
 
-    public void Stop() {
-        listener.Stop();
-    }
-
     static void Main(string[] args) {
         if (args.Length != 2) {
             Console.WriteLine("usage: dotnet run --project stubs/TemplateServer -- FOLDER PORT");

@@ -20,20 +20,8 @@ namespace UnityEngine {
         }
 
         public T GetComponent<T>() { return go.GetComponent<T>(); }
-        public Component GetComponent(System.Type type) { return go.GetComponent(type); }
-        public T[] GetComponents<T>() { return go.GetComponents<T>(); }
         public T GetComponentInChildren<T>() { return go.GetComponentInChildren<T>(); }
-        public T GetComponentInChildren<T>(bool includeInactive) { return go.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>() { return go.GetComponentsInChildren<T>(); }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return go.GetComponentsInChildren<T>(includeInactive); }
-
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) {
-            go.SendMessage(methodName, value, options);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options) {
-            go.SendMessage(methodName, null, options);
-        }
 
         internal Component CloneFor(GameObject owner) {
             Component c = (Component)MemberwiseClone();
@@ -54,17 +42,11 @@ namespace UnityEngine {
                 Engine.RefreshComponent(this);
             }
         }
-
-        public bool isActiveAndEnabled { get { return m_Enabled && go.activeInHierarchy; } }
     }
 
     public class MonoBehaviour : Behaviour {
         public Coroutine StartCoroutine(IEnumerator routine) {
             return Engine.StartCoroutine(this, routine);
-        }
-
-        public void StopAllCoroutines() {
-            Engine.StopCoroutines(this);
         }
     }
 
@@ -73,10 +55,6 @@ namespace UnityEngine {
 
     public class WaitForSeconds : YieldInstruction {
         internal float seconds;
-
-        public WaitForSeconds(float seconds) {
-            this.seconds = seconds;
-        }
     }
 
     // A running coroutine: a stack of enumerators (nested IEnumerators run as sub-coroutines) and what it waits for.

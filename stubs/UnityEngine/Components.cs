@@ -46,8 +46,6 @@ namespace UnityEngine {
     }
 
     public class AudioSource : Behaviour {
-        public AudioClip clip;
-        public float volume = 1;
         public bool mute;
 
         public void PlayOneShot(AudioClip clip) {
@@ -63,20 +61,12 @@ namespace UnityEngine {
         Material m_Material;
         Material m_Shared;
 
-        public bool enabled { get; set; } = true;
-
         // Each renderer has its own material: a copy of the shared one made on first read.
         public Material material {
             get {
                 if (m_Material is null) m_Material = m_Shared is null ? new Material(Shader.Find("Standard")) : new Material(m_Shared);
                 return m_Material;
             }
-            set { m_Material = value; m_Shared = value; }
-        }
-
-        public Material sharedMaterial {
-            get { return m_Material ?? m_Shared; }
-            set { m_Shared = value; m_Material = null; }
         }
     }
 
@@ -87,15 +77,10 @@ namespace UnityEngine {
         List<Vector3> positions = new List<Vector3> { Vector3.zero, Vector3.zero };
 
         public int positionCount {
-            get { return positions.Count; }
             set {
                 while (positions.Count < value) positions.Add(Vector3.zero);
                 if (positions.Count > value) positions.RemoveRange(value, positions.Count - value);
             }
-        }
-
-        public void SetVertexCount(int count) {
-            positionCount = count;
         }
 
         // Grows the line when the index is past its end.
@@ -147,7 +132,6 @@ namespace UnityEngine {
         }
 
         public int[] triangles {
-            get { return (int[])m_Triangles.Clone(); }
             set { m_Triangles = value == null ? new int[0] : (int[])value.Clone(); version++; }
         }
 
@@ -157,13 +141,7 @@ namespace UnityEngine {
         }
 
         public Vector2[] uv {
-            get { return (Vector2[])m_Uv.Clone(); }
             set { m_Uv = PerVertex(value, "uv") ?? m_Uv; }
-        }
-
-        public Vector3[] normals {
-            get { return (Vector3[])m_Normals.Clone(); }
-            set { m_Normals = PerVertex(value, "normals") ?? m_Normals; }
         }
 
         public int vertexCount { get { return m_Vertices.Length; } }
@@ -247,18 +225,8 @@ namespace UnityEngine {
             colors = new Dictionary<string, Color>(source.colors);
         }
 
-        public Color color {
-            get { return GetColor("_Color"); }
-            set { SetColor("_Color", value); }
-        }
-
         public void SetColor(string name, Color value) {
             colors[name] = value;
-        }
-
-        public Color GetColor(string name) {
-            Color c;
-            return colors.TryGetValue(name, out c) ? c : new Color(0, 0, 0, 0);
         }
     }
 
@@ -288,10 +256,5 @@ namespace UnityEngine {
 
         public virtual int width { get; set; }
         public virtual int height { get; set; }
-    }
-
-    public class Texture2D : Texture {
-        public Texture2D(int width, int height) : base("", width, height) {
-        }
     }
 }

@@ -406,12 +406,6 @@ namespace UnityEngine {
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner) {
-            foreach (Coroutine co in coroutines) {
-                if (ReferenceEquals(co.owner, owner)) co.done = true;
-            }
-        }
-
         // Runs the coroutine to its next yield.
         static void Step(Coroutine co) {
             try {

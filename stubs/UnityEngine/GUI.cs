@@ -134,10 +134,6 @@ namespace UnityEngine {
             Record("texture", image.name, position);
         }
 
-        public static bool Button(Rect position, string text) {
-            return Button(position, text, skin.button);
-        }
-
         public static bool Button(Rect position, string text, GUIStyle style) {
             return DoButton(position, text);
         }
@@ -148,10 +144,6 @@ namespace UnityEngine {
 
         public static bool Button(Rect position, GUIContent content, GUIStyle style) {
             return DoButton(position, TextOf(content));
-        }
-
-        public static bool Toggle(Rect position, bool value, string text, GUIStyle style) {
-            return Toggle(position, value, new GUIContent(text), style);
         }
 
         public static bool Toggle(Rect position, bool value, GUIContent content, GUIStyle style) {
@@ -173,10 +165,6 @@ namespace UnityEngine {
                 value = v;
             }
             return value;
-        }
-
-        public static string TextField(Rect position, string text) {
-            return TextField(position, text, skin.textField);
         }
 
         // A click gives it the keyboard focus; with the focus it takes the frame's Input.inputString ('\b' deletes).
@@ -225,10 +213,6 @@ namespace UnityEngine {
         public static void FocusControl(string name) {
             focusName = string.IsNullOrEmpty(name) ? null : name;
             focusIndex = -1;
-        }
-
-        public static string GetNameOfFocusedControl() {
-            return focusName ?? "";
         }
 
         static bool DoButton(Rect position, string text) {

@@ -6,21 +6,8 @@ namespace UnityEngine {
 
         public static readonly GUIContent none = new GUIContent("");
 
-        public GUIContent() : this("") {
-        }
-
         public GUIContent(string text) {
             this.text = text;
-        }
-
-        public GUIContent(Texture image) {
-            text = "";
-            this.image = image;
-        }
-
-        public GUIContent(string text, Texture image) {
-            this.text = text;
-            this.image = image;
         }
     }
 }

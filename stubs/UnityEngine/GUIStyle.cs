@@ -6,7 +6,6 @@ namespace UnityEngine {
         public string name = "";
         public TextAnchor alignment = TextAnchor.UpperLeft;
         public int fontSize;
-        public bool wordWrap;
         public GUIStyleState normal = new GUIStyleState();
 
         public static GUIStyle none {
@@ -17,16 +16,6 @@ namespace UnityEngine {
         }
 
         public GUIStyle() {
-        }
-
-        public GUIStyle(GUIStyle other) {
-            name = other.name;
-            alignment = other.alignment;
-            fontSize = other.fontSize;
-            wordWrap = other.wordWrap;
-            normal = new GUIStyleState();
-            normal.textColor = other.normal.textColor;
-            normal.background = other.normal.background;
         }
 
         // fontSize 0 means the default font (14): 0.6 of it per character wide, 1.3 of it high.

@@ -29,7 +29,6 @@ namespace UnityEngine {
         }
 
         public Transform transform { get { return m_Transform; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return activeSelfValue; } }
 
         public bool activeInHierarchy {
@@ -79,14 +78,6 @@ namespace UnityEngine {
             return null;
         }
 
-        public T[] GetComponents<T>() {
-            List<T> found = new List<T>();
-            foreach (Component c in components) {
-                if (!c.destroyed && c is T) found.Add((T)(object)c);
-            }
-            return found.ToArray();
-        }
-
         public T GetComponentInChildren<T>() {
             return GetComponentInChildren<T>(false);
         }
@@ -125,10 +116,6 @@ namespace UnityEngine {
             if (!received && options == SendMessageOptions.RequireReceiver) {
                 Debug.LogError("SendMessage " + methodName + " has no receiver!");
             }
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options) {
-            SendMessage(methodName, null, options);
         }
     }
 }

@@ -21,8 +21,7 @@ namespace UnityEngine {
 
     public enum CursorLockMode {
         None = 0,
-        Locked = 1,
-        Confined = 2
+        Locked = 1
     }
 
     public static class Cursor {
@@ -42,11 +41,6 @@ namespace UnityEngine {
         public static Vector3 mousePosition { get { return mousePos; } }
         public static string inputString { get { return typed; } }
         public static int touchCount { get { return touchList.Count; } }
-        public static Touch[] touches { get { return touchList.ToArray(); } }
-
-        public static bool anyKeyDown {
-            get { return down.Count > 0 || mouseDown[0] || mouseDown[1] || mouseDown[2]; }
-        }
 
         public static Touch GetTouch(int index) {
             return touchList[index];
@@ -57,7 +51,6 @@ namespace UnityEngine {
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
         public static bool GetMouseButton(int button) { return mouseHeld[button]; }
         public static bool GetMouseButtonDown(int button) { return mouseDown[button]; }
-        public static bool GetMouseButtonUp(int button) { return mouseUp[button]; }
 
         // No smoothing: -1, 0 or 1 from the keys.
         public static float GetAxis(string axisName) {

@@ -17,11 +17,6 @@ namespace UnityEngine {
             Engine.Destroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj) {
-            if (obj is null) return;
-            Engine.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target) {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
             if (go is null) return;
@@ -31,10 +26,6 @@ namespace UnityEngine {
         public static Object FindObjectOfType(Type type) {
             Object[] all = FindObjectsOfType(type);
             return all.Length > 0 ? all[0] : null;
-        }
-
-        public static T FindObjectOfType<T>() where T : Object {
-            return (T)FindObjectOfType(typeof(T));
         }
 
         // Live objects of an active GameObject: the GameObjects themselves or their components.
@@ -48,18 +39,6 @@ namespace UnityEngine {
                 }
             }
             return found.ToArray();
-        }
-
-        public static T[] FindObjectsOfType<T>() where T : Object {
-            return Array.ConvertAll(FindObjectsOfType(typeof(T)), o => (T)o);
-        }
-
-        public static Object Instantiate(Object original) {
-            return Engine.Instantiate(original, null, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) {
-            return Engine.Instantiate(original, position, rotation);
         }
 
         public static T Instantiate<T>(T original) where T : Object {
@@ -82,10 +61,6 @@ namespace UnityEngine {
 
         public static bool operator !=(Object x, Object y) {
             return !(x == y);
-        }
-
-        public static implicit operator bool(Object exists) {
-            return !IsNull(exists);
         }
 
         public override bool Equals(object other) {

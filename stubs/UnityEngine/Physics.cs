@@ -5,8 +5,6 @@ namespace UnityEngine {
     [Flags]
     public enum CollisionFlags {
         None = 0,
-        Sides = 1,
-        Above = 2,
         Below = 4
     }
 
@@ -110,7 +108,6 @@ namespace UnityEngine {
         const float Skin = 0.1f;
 
         public float height = 2;
-        public float radius = 0.5f;
         public Vector3 center = Vector3.zero;
 
         public bool isGrounded { get; private set; }

@@ -14,7 +14,6 @@ namespace UnityEngine.SceneManagement {
             m_Name = name;
         }
 
-        public int buildIndex { get { return m_Name == null ? -1 : m_BuildIndex; } }
         public string name { get { return m_Name; } }
 
         public bool IsValid() {

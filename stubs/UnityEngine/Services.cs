@@ -8,16 +8,11 @@ using System.Text;
 namespace UnityEngine {
     public enum NetworkReachability {
         NotReachable = 0,
-        ReachableViaCarrierDataNetwork = 1,
         ReachableViaLocalAreaNetwork = 2
     }
 
     public enum SystemLanguage {
-        Afrikaans, Arabic, Basque, Belarusian, Bulgarian, Catalan, Chinese, Czech, Danish, Dutch, English,
-        Estonian, Faroese, Finnish, French, German, Greek, Hebrew, Hungarian, Icelandic, Indonesian, Italian,
-        Japanese, Korean, Latvian, Lithuanian, Norwegian, Polish, Portuguese, Romanian, Russian, SerboCroatian,
-        Slovak, Slovenian, Spanish, Swedish, Thai, Turkish, Ukrainian, Vietnamese, ChineseSimplified,
-        ChineseTraditional, Unknown
+        English
     }
 
     public static class Application {
@@ -54,7 +49,6 @@ namespace UnityEngine {
         public static List<string> LogMessages = new List<string>();
 
         public static void Log(object message) { Write("[log] ", message); }
-        public static void LogWarning(object message) { Write("[warning] ", message); }
         public static void LogError(object message) { Write("[error] ", message); }
 
         static void Write(string prefix, object message) {
@@ -84,8 +78,6 @@ namespace UnityEngine {
         public static float timeScale { get; set; } = 1;
         public static float deltaTime { get { return Step * timeScale; } }
         public static float unscaledDeltaTime { get { return Step; } }
-        public static float time { get { return (float)timeValue; } }
-        public static int frameCount { get { return Engine.FrameCount; } }
 
         internal static void Advance() {
             timeValue += (double)Step * timeScale;
@@ -143,13 +135,6 @@ namespace UnityEngine {
         public static void DeleteKey(string key) {
             lock (gate) {
                 Values.Remove(key);
-                Write();
-            }
-        }
-
-        public static void DeleteAll() {
-            lock (gate) {
-                Values.Clear();
                 Write();
             }
         }

@@ -31,7 +31,6 @@ namespace UnityEngine {
 
         public Vector3 localEulerAngles {
             get { return localRotation.eulerAngles; }
-            set { localRotation = Quaternion.Euler(value); }
         }
 
         public Vector3 lossyScale {
@@ -39,8 +38,6 @@ namespace UnityEngine {
         }
 
         public Vector3 forward { get { return rotation * Vector3.forward; } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Transform parent {
             get { return m_Parent; }
@@ -52,10 +49,6 @@ namespace UnityEngine {
         }
 
         public int childCount { get { return children.Count; } }
-
-        public void SetParent(Transform p) {
-            SetParent(p, true);
-        }
 
         public void SetParent(Transform p, bool worldPositionStays) {
             if (ReferenceEquals(p, m_Parent)) return;
@@ -104,14 +97,6 @@ namespace UnityEngine {
             localRotation = localRotation * Quaternion.Euler(eulers);
         }
 
-        public void Rotate(float xAngle, float yAngle, float zAngle) {
-            Rotate(new Vector3(xAngle, yAngle, zAngle));
-        }
-
-        public void Translate(Vector3 translation) {
-            position = position + TransformDirection(translation);
-        }
-
         public Vector3 TransformPoint(Vector3 p) {
             Vector3 q = localPosition + localRotation * Vector3.Scale(localScale, p);
             return m_Parent is null ? q : m_Parent.TransformPoint(q);
@@ -121,10 +106,6 @@ namespace UnityEngine {
             Vector3 q = m_Parent is null ? p : m_Parent.InverseTransformPoint(p);
             q = Quaternion.Inverse(localRotation) * (q - localPosition);
             return new Vector3(localScale.x != 0 ? q.x / localScale.x : q.x, localScale.y != 0 ? q.y / localScale.y : q.y, localScale.z != 0 ? q.z / localScale.z : q.z);
-        }
-
-        public Vector3 TransformDirection(Vector3 direction) {
-            return rotation * direction;
         }
     }
 

@@ -38,7 +38,6 @@ namespace UnityEngine {
         }
 
         public bool isDone { get { return done; } }
-        public float progress { get { return done ? 1 : 0; } }
         public string error { get { return done ? failure : null; } }
         public byte[] bytes { get { return done && data != null ? data : new byte[0]; } }
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
