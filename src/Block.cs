@@ -79,9 +79,16 @@ public abstract class Block {
     }
 
     /// <summary>
-    /// The block's own mesh, centred on the origin and unlit, as held in the hand.
+    /// The block's own mesh, centred on the origin and unlit, as held in the hand: a cube unless
+    /// the kind has its own shape.
     /// </summary>
-    public abstract MeshBuilder Build();
+    public virtual MeshBuilder Build() {
+        MeshBuilder mesh = new MeshBuilder();
+        foreach (CubeFace face in MeshBuilder.faces) {
+            mesh.AddFace(Vector3.zero, face, 0.5f, null);
+        }
+        return mesh;
+    }
 
     /// <summary>
     /// Adds the block at world cell pos, whose centre is at centre in its chunk, to the chunk's

@@ -10,14 +10,6 @@ public class CubeBlock : Block {
         solid = true;
     }
 
-    public override MeshBuilder Build() {
-        MeshBuilder mesh = new MeshBuilder();
-        foreach (CubeFace face in MeshBuilder.faces) {
-            mesh.AddFace(Vector3.zero, face, 0.5f, null);
-        }
-        return mesh;
-    }
-
     public override void Build(Vector3i pos, Vector3 centre, MeshBuilder solid, MeshBuilder other) {
         foreach (CubeFace face in MeshBuilder.faces) {
             if (FaceShows(pos, face)) {

@@ -11,14 +11,6 @@ public class FluidBlock : Block {
         occupiable = true;
     }
 
-    public override MeshBuilder Build() {
-        MeshBuilder mesh = new MeshBuilder();
-        foreach (CubeFace face in MeshBuilder.faces) {
-            mesh.AddFace(Vector3.zero, face, 0.5f, null);
-        }
-        return mesh;
-    }
-
     /// <summary>
     /// A side shows toward any cell that lets light through and holds no fluid.
     /// </summary>
