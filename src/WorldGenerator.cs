@@ -8,18 +8,8 @@ using UnityEngine;
 /// player. The Game scene waits on the flags of this class, TerrainGenerator and MapVersionTransform.
 /// </summary>
 public static class WorldGenerator {
-    public struct WorldSize {
-        public int x;
-        public int y;
-
-        public WorldSize(int x, int y) {
-            this.x = x;
-            this.y = y;
-        }
-    }
-
-    // Small, medium and large, in blocks; the menu indexes them with 0, 1 and 2.
-    public static WorldSize[] worldSizes = { new WorldSize(32, 32), new WorldSize(64, 64), new WorldSize(128, 128) };
+    // Small, medium and large, in blocks (x by y, the world's x and z); the menu indexes them with 0, 1 and 2.
+    public static Vector3i[] worldSizes = { new Vector3i(32, 32, 0), new Vector3i(64, 64, 0), new Vector3i(128, 128, 0) };
 
     public static int SizeX = 64;
     public static int SizeZ = 64;
