@@ -49,6 +49,7 @@ public class MapEditor : MonoBehaviour
 	private Vector3i lastModifiedChunk;
 	private bool newSave;
 	private BlockSet blockSet;
+	private bool lastLongPress;
 		
 	void Awake () 
 	{
@@ -86,12 +87,14 @@ public class MapEditor : MonoBehaviour
                ){
 				ActionLeft();
 			}
+			bool longPress = characterInputController.rotateTouchPad.getExcavar();
 			if(characterInputController.ControlesTouch
-                ?(characterInputController.rotateTouchPad.getClick())
+                ?(longPress && !lastLongPress)
                :Input.GetMouseButtonDown(1)
                ){
 				ActionRight();
 			}
+			lastLongPress = longPress;
 		}
 		
 		// The facing is updated every frame and drives copy, paste, export and import orientation.
@@ -549,18 +552,18 @@ public class MapEditor : MonoBehaviour
 		stringBuilder.AppendLine(exportedData);
 		
 		// Recorremos la seleccion
+		Vector3i exportInitPoint = new Vector3i( Mathf.RoundToInt(selectionInitPoint.x +0.5f), Mathf.RoundToInt(selectionInitPoint.y +0.5f), Mathf.RoundToInt(selectionInitPoint.z +0.5f));
 		for(int i = 0; i < selectionRendering.actualSelectionSize.x; i++)
 		{
 			for(int j = 0; j < selectionRendering.actualSelectionSize.y; j++)
 			{
 				for(int k = 0; k < selectionRendering.actualSelectionSize.z; k++)
 				{
-					copiedInitPoint = new Vector3i( Mathf.RoundToInt(selectionInitPoint.x +0.5f), Mathf.RoundToInt(selectionInitPoint.y +0.5f), Mathf.RoundToInt(selectionInitPoint.z +0.5f));
 					// Primero hallamos la posición real de los bloques en cuestión. Esto puede ser relativo a distintos ejes
 					// debido a las distintas direcciones de la herramienta
 					Vector3i referencePoint = currentPositionToReference(i, j, k, selectionRendering.actualSelectionSize, currentDirection);
 					// En exportedObjectBlocks se guardan los bloques de la manera ordenada en que serán exportados 
-					exportedObjectBlocks[referencePoint.x,referencePoint.y,referencePoint.z] = Map.Instance.GetBlock( copiedInitPoint + new Vector3i(i,j,k));
+					exportedObjectBlocks[referencePoint.x,referencePoint.y,referencePoint.z] = Map.Instance.GetBlock( exportInitPoint + new Vector3i(i,j,k));
 				}
 			}
 		}
@@ -813,7 +816,7 @@ public class MapEditor : MonoBehaviour
 		{
 			if(importFileName==null || importFileName.Length==0)
 			{
-				if(System.IO.Directory.Exists(exportPath))
+				if(System.IO.Directory.Exists(exportPath) && System.IO.Directory.GetFiles(exportPath).Length > 0)
 				{
 					debugArray[1] = "exists true";
 					string [] files = System.IO.Directory.GetFiles(exportPath);

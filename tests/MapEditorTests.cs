@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 using static UnityEngine.KeyCode;
@@ -15,6 +14,7 @@ public class MapEditorTests
     static BlockData At(int x, int y, int z) { return Map.Instance.GetBlock(x, y, z); }
     static EnumBlocks? TypeAt(int x, int y, int z) { BlockData d = At(x, y, z); return d.IsEmpty() ? (EnumBlocks?)null : d.block.GetBlockType(); }
     static T Part<T>(int x, int y, int z) where T : Component { return At(x, y, z).associatedObject.GetComponent<T>(); }
+    static int Errors() { lock (Debug.LogMessages) return Debug.LogMessages.Count(m => m.StartsWith("[error]")); }
     static void Keys(params KeyCode[] keys) { foreach (KeyCode key in keys) GameHarness.Key(key); }
     static void Finger(TouchPhase phase, float x, float y) { InputDevice.Touch(7, phase, x, y); Engine.Frames(2); }
 
@@ -28,11 +28,13 @@ public class MapEditorTests
         Finger(TouchPhase.Ended, 500 + dx, 400 + dy);
     }
 
-    /// <summary>Add, paste, replace air: no input reaches it, as the left action takes the tap first.</summary>
+    /// <summary>Add, paste, replace air: a long press on the rotate pad.</summary>
     static void RightAction()
     {
-        typeof(MapEditor).GetMethod("ActionRight", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Editor(), null);
-        Engine.Frames(3);
+        Finger(TouchPhase.Began, 512, 300);
+        Engine.Frames(12);
+        Finger(TouchPhase.Ended, 512, 300);
+        Engine.Frames(2);
     }
 
     static GameObject Put(EnumBlocks type, int x, int y, int z, BlockDirection direction = BlockDirection.Z_PLUS)
@@ -94,7 +96,11 @@ public class MapEditorTests
             Assert.Single(Object.FindObjectsOfType(typeof(MapEditor)));
             InputReading input = Editor().GetComponent<InputReading>();
             Assert.True(MapEditor.lockDigAndPut);
-            // Digits pick a tool; after Tab, a quick-bar slot; after Tab, a shape.
+            // Digits pick a tool (import, with nothing exported yet, reads no file and throws nothing); after Tab, a
+            // quick-bar slot; after Tab, a shape.
+            int errors = Errors();
+            Keys(Alpha4);
+            Assert.Equal(errors, Errors());
             Keys(Alpha3, Tab, Alpha2, Tab, Alpha3);
             Assert.Equal((int)MapEditor.ToolBarLeftTools.export, input.toolBarLeftFocus);
             Assert.Equal(EnumBlocks.Stone, InHand());
@@ -205,9 +211,12 @@ public class MapEditorTests
             Keys(Size3x2x2);
             Tap();
 
-            // Facing +x, a selection that is not the copy's size takes nothing.
+            // Facing +x, an export there leaves the copy as it was; a selection that is not the copy's size takes nothing.
             Drag(225, 0);
-            Keys(X, O);
+            Keys(Alpha3);
+            Tap();
+            GameHarness.ClickButton("Exportar");
+            Keys(Alpha1, X, O);
             RightAction();
             Assert.True(Shows("El tamaño de las selecciones no coincide"));
             Assert.Null(TypeAt(18, 11, 17));
