@@ -71,9 +71,11 @@ public class Chunk {
             }
 
             foreach (BlockData data in blocks) {
-                if (data.associatedObject != null && !data.associatedObject.activeSelf) {
-                    data.associatedObject.SetActive(true);
-                    // Made inactive, the prefab could not take the light of its cell until now.
+                if (data.associatedObject != null) {
+                    if (!data.associatedObject.activeSelf) {
+                        data.associatedObject.SetActive(true);
+                    }
+                    // Each rebuild, the prefab takes its cell's light and its neighbours (a fence's rails) anew.
                     data.associatedObject.GetComponent<Prefab>().OnBuild(new Vector3i(data.associatedObject.transform.position), data.GetDirection());
                 }
             }

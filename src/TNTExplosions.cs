@@ -37,7 +37,7 @@ public class TNTExplosions : MonoBehaviour
         //Add to the ones there will explode
         explosionsQueue.Add(pos);
 
-        //Register the last exploted chunk (maybe no need to save other chunks)
+        //Register the last exploted chunk
         this.lastExplodedChunk = Map.Instance.GetChunkPosition(pos);
 
         //Init the coroutine explosion
@@ -233,6 +233,8 @@ public class TNTExplosions : MonoBehaviour
         }
 
         Chunk chunk = Map.Instance.GetChunkInstance(blockInMap.chunkPosition);
+        if (chunk == null)
+            return;
 
         //Remove the block
         BlockData bd;
@@ -249,11 +251,11 @@ public class TNTExplosions : MonoBehaviour
         // blocks is indexed [z, y, x].
         chunk.blocks[blockInMap.localPosition.z, blockInMap.localPosition.y, blockInMap.localPosition.x] = bd;
 
-        //Save the changed block in other chunks
-        if (blockInMap.chunkPosition != lastExplodedChunk && !Map.chunksToSaveQueue.Contains(blockInMap.chunkPosition))
+        //Save the changed block's chunk
+        if (!Map.chunksToSaveQueue.Contains(blockInMap.chunkPosition))
         {
-            // Only chunks other than the one from the latest StartExplosion call are queued here,
-            // each once thanks to the Contains check. They are saved after the chain ends.
+            // Every changed chunk, the blast's own included, is queued here once thanks to the
+            // Contains check. They are saved after the chain ends.
             Map.chunksToSaveQueue.Enqueue(blockInMap.chunkPosition);
         }
     }

@@ -263,6 +263,10 @@ public class BlocksTests
             Arena();
             Tap(EnumBlocks.Door, 8, 21, 8, Vector3i.up);
             Door door = Part<Door>(8, 22, 8);
+            // A light put beside it tints the door at once.
+            Put(EnumBlocks.Light, 9, 22, 8);
+            Assert.True(Lit(8, 22, 8).r > 0);
+            Assert.Equal(Lit(8, 22, 8), door.GetComponentInChildren<MeshFilter>().mesh.colors[0]);
             PrefabExtension upper = Part<PrefabExtension>(8, 23, 8);
             Assert.True(upper.isComplement && upper.complementPos == new Vector3i(8, 22, 8));
             Tap(EnumBlocks.Stone, 8, 23, 8, Vector3i.back);
@@ -329,6 +333,15 @@ public class BlocksTests
             Engine.Frames(3);
             Assert.Equal(EnumBlocks.Air, At(14, 22, 8));
             Assert.Equal(EnumBlocks.Stone, At(20, 21, 8));
+
+            // At the world's edge the blast stops at the border, and a later TNT still explodes.
+            Put(EnumBlocks.TNT, 1, 22, 1); Put(EnumBlocks.TNT, 20, 22, 20);
+            Tap(EnumBlocks.Fuse, 1, 22, 1, Vector3i.up);
+            Engine.Frames(3);
+            Assert.Equal(EnumBlocks.Air, At(0, 21, 0));
+            Tap(EnumBlocks.Fuse, 20, 22, 20, Vector3i.up);
+            Engine.Frames(3);
+            Assert.Equal(EnumBlocks.Air, At(20, 22, 20));
         });
     }
 
@@ -343,6 +356,8 @@ public class BlocksTests
             Fence fence = Part<Fence>(20, 22, 20);
             Assert.True(fence.left.activeSelf);
             Assert.False(fence.right.activeSelf || fence.front.activeSelf || fence.back.activeSelf);
+            Put(EnumBlocks.Stone, 21, 22, 20);
+            Assert.True(fence.right.activeSelf);
 
             Tap(EnumBlocks.GrowingTree, 8, 21, 8, Vector3i.up);
             Assert.Equal(EnumBlocks.Air, At(8, 22, 8));

@@ -221,6 +221,8 @@ public class WorldTests
             NewWorld(0, data);
             Vector3i c = Floor(16, 6), tnt = c + V(-1, 1, 0), blasted = c + V(2, 0, 0), edited = c + V(3, 0, 2);
             Put(EnumBlocks.TNT, tnt - Vector3i.up);
+            // Putting Stone beside it in the next chunk saves the TNT's chunk; the blast's changes to it are saved through the queue.
+            Put(EnumBlocks.Stone, blasted);
             var saved = Files();
             Put(EnumBlocks.Fuse, tnt);
             Engine.Frames(10);
