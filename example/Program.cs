@@ -24,12 +24,13 @@ public static class Program
         string line;
         while ((line = Console.ReadLine()) != null)
         {
-            line = line.Trim();
+            // Trailing spaces stay: they may be typed text.
+            line = line.TrimStart().TrimEnd('\r');
             if (line.Length == 0)
             {
                 continue;
             }
-            if (line == "quit")
+            if (line.TrimEnd() == "quit")
             {
                 break;
             }

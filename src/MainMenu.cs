@@ -295,10 +295,10 @@ public class MainMenu : MonoBehaviour {
 					if(newWorldNameUnique()){
 
 						if(GUI.Button(new Rect(280, 400, 150, 75), LanguageSet.GetText(EnumWords.Create),StyleSet.Instance.boton)){
+                            newWorldName = newWorldName.Trim();
 							if(newWorldName == string.Empty){
 								GenerateNewWorldName();
 							}
-                            newWorldName = newWorldName.Trim();
                             CurrentWorld = new World(newWorldName, WorldGenerator.worldSizes[newWorldSize].x, WorldGenerator.worldSizes[newWorldSize].x);
                             savePath = GameSetup.SDCardPath + path + newWorldName + '/';
 

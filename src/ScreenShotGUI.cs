@@ -12,14 +12,6 @@ public class ScreenShotGUI : MonoBehaviour
 
     public string lastScreenShotPath;
 
-    // There is no renderer to read pixels from: the file is a 1x1 grey PNG.
-    static readonly byte[] imagen = new byte[] {
-        0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A, 0x00, 0x00, 0x00, 0x0D, 0x49, 0x48, 0x44, 0x52,
-        0x00, 0x00, 0x00, 0x01, 0x00, 0x00, 0x00, 0x01, 0x08, 0x00, 0x00, 0x00, 0x00, 0x3A, 0x7E, 0x9B,
-        0x55, 0x00, 0x00, 0x00, 0x0A, 0x49, 0x44, 0x41, 0x54, 0x78, 0x9C, 0x63, 0x60, 0x00, 0x00, 0x00,
-        0x02, 0x00, 0x01, 0x48, 0xAF, 0xA4, 0x71, 0x00, 0x00, 0x00, 0x00, 0x49, 0x45, 0x4E, 0x44, 0xAE,
-        0x42, 0x60, 0x82 };
-
     void Awake()
     {
         Instance = this;
@@ -27,18 +19,20 @@ public class ScreenShotGUI : MonoBehaviour
     }
 
     /// <summary>
-    /// Writes screenshot_n.png under Application.persistentDataPath, n the first free number.
+    /// Asks the engine to capture the screen to screenshot_n.png, n the first free number; the engine
+    /// writes a relative name under Application.persistentDataPath.
     /// </summary>
     public void TakeScreenShot()
     {
-        Directory.CreateDirectory(Application.persistentDataPath);
+        string fileName;
         int n = 0;
         do
         {
             n++;
-            lastScreenShotPath = Path.Combine(Application.persistentDataPath, "screenshot_" + n + ".png");
+            fileName = "screenshot_" + n + ".png";
+            lastScreenShotPath = Path.Combine(Application.persistentDataPath, fileName);
         } while (File.Exists(lastScreenShotPath));
-        File.WriteAllBytes(lastScreenShotPath, imagen);
+        ScreenCapture.CaptureScreenshot(fileName);
         enabled = true;
     }
 

@@ -339,7 +339,7 @@ public class PlayingTests
             Walk(10);
             Assert.True(Player.position.z > z + 1);
             Click("Camara");
-            Assert.True(File.Exists(ScreenShotGUI.Instance.lastScreenShotPath) && GameHarness.Shows("Share"));
+            Assert.True(Logged("[capture] " + Path.GetFileName(ScreenShotGUI.Instance.lastScreenShotPath)) && File.Exists(ScreenShotGUI.Instance.lastScreenShotPath) && GameHarness.Shows("Share"));
         }
         Assert.False(newWorldShowsHelp());
     });

@@ -143,6 +143,16 @@ public class StartupAndMenuTests
             Assert.Equal(2, MainMenu.newWorldSize);
             GameHarness.ClickButton(T(EnumWords.Cancel));
             Assert.True(GameHarness.Shows("Home"));
+
+            // A name of only spaces gets a generated name, as an empty one does.
+            GameHarness.ClickButton(T(EnumWords.New));
+            InputDevice.Click(field.ScreenRect.x + 5, field.ScreenRect.y + 5);
+            Engine.Frames(2);
+            InputDevice.Type(new string('\b', 10) + "   ");
+            Engine.Frames(2);
+            GameHarness.ClickButton(T(EnumWords.Create));
+            Assert.EndsWith("/" + T(EnumWords.World) + " 2/", MainMenu.savePath);
+            GameHarness.WaitForPlay();
         });
     }
 }
