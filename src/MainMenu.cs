@@ -561,11 +561,18 @@ public class MainMenu : MonoBehaviour {
         double totalBytes = double.Parse(e.TotalBytesToReceive.ToString());
         double percentage = bytesIn / totalBytes * 100;
         double pctTrunc = Math.Truncate(percentage);
-        downloadingTemplatePercentage = (byte)pctTrunc;
+        if (totalBytes > 0) downloadingTemplatePercentage = (byte)pctTrunc;
     }
 
     private void client_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
     {
+        ((WebClient)sender).Dispose();
+        // A failed or cancelled download goes back to the new world screen, where Create tries again.
+        if (e.Error != null || e.Cancelled)
+        {
+            currentScreen = eScreen.NameNewWorld;
+            return;
+        }
         templateDownloaded = true;
     }
 

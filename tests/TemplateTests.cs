@@ -86,6 +86,24 @@ public class TemplateTests
     }
 
     [Fact]
+    public void ADownloadThatFailsGoesBackToTheNewWorldScreen()
+    {
+        File.WriteAllText(Path.Combine(templates, "Gone.zip"), "removed before the download");
+        GameHarness.Run(() =>
+        {
+            GameHarness.Launch();
+            OpenMapTypeList();
+            GameHarness.WaitUntil(() => GameHarness.Shows("Gone"), 10);
+            GameHarness.ClickButton("Gone");
+            File.Delete(Path.Combine(templates, "Gone.zip"));
+            GameHarness.ClickButton(T(EnumWords.Create));
+            GameHarness.WaitUntil(() => MainMenu.currentScreen == MainMenu.eScreen.NameNewWorld, 10);
+            Engine.Frames(2);
+            Assert.True(GameHarness.Shows("Gone") && GameHarness.Shows(T(EnumWords.Create)));
+        });
+    }
+
+    [Fact]
     public void CreateFromATemplateDownloadsUnzipsAndLoadsThatWorldAtItsSize()
     {
         GameHarness.Run(() =>
