@@ -103,8 +103,9 @@ public class Builder : MonoBehaviour {
                 this.totalDigBlockCount = 0;
                 this.totalPutBlockCount = 0;
             }
-            // Legacy keys are removed once read, so the next launch depends only on data.bin
-            // written by EnviarLeaderboards.
+            // Legacy keys are removed once read and written to data.bin, so the next launch
+            // depends only on data.bin.
+            Data.Save(Application.persistentDataPath + "/data.bin", new Data { put = totalPutBlockCount, dig = totalDigBlockCount, time = timePlayed });
             PlayerPrefs.DeleteKey("totalPutBlock");
             PlayerPrefs.DeleteKey("totalDigBlock");
             PlayerPrefs.DeleteKey("timeplayed");
@@ -313,11 +314,9 @@ public class Builder : MonoBehaviour {
 
 
             if (selectedBlock == null){
-                canPut = false;
+                return;
             }
 
-            // selectedBlock is dereferenced even after canPut is cleared for null, so a null
-            // selection is not skipped here.
             if (!noOccupied && !selectedBlock.IsOccupiable()){
                 canPut = false;
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 
@@ -14,8 +15,8 @@ public partial class CharacterInputController : MonoBehaviour
 
     /// <summary>
     /// Expects lines in order: position and rotation, a skipped line, time of day, world size, tree
-    /// counter; a missing line stops reading the rest. Parsing uses the current culture, so a comma
-    /// decimal separator would break the split.
+    /// counter; a missing line stops reading the rest. Numbers are parsed with the invariant culture
+    /// ('.' decimals), as MapSaver writes them.
     /// </summary>
     public void ReadPosition()
     {
@@ -29,13 +30,13 @@ public partial class CharacterInputController : MonoBehaviour
             if ((line = reader.ReadLine()) != null)
             {
                 string[] values = line.Split(',');
-                charInitPos.x = float.Parse(values[0]);
-                charInitPos.y = float.Parse(values[1]);
-                charInitPos.z = float.Parse(values[2]);
-                myRot.w = float.Parse(values[3]);
-                myRot.x = float.Parse(values[4]);
-                myRot.y = float.Parse(values[5]);
-                myRot.z = float.Parse(values[6]);
+                charInitPos.x = float.Parse(values[0], CultureInfo.InvariantCulture);
+                charInitPos.y = float.Parse(values[1], CultureInfo.InvariantCulture);
+                charInitPos.z = float.Parse(values[2], CultureInfo.InvariantCulture);
+                myRot.w = float.Parse(values[3], CultureInfo.InvariantCulture);
+                myRot.x = float.Parse(values[4], CultureInfo.InvariantCulture);
+                myRot.y = float.Parse(values[5], CultureInfo.InvariantCulture);
+                myRot.z = float.Parse(values[6], CultureInfo.InvariantCulture);
                 transform.position = charInitPos;
                 transform.rotation = myRot;
             }
@@ -46,7 +47,7 @@ public partial class CharacterInputController : MonoBehaviour
             //time
             if ((line = reader.ReadLine()) != null)
             {
-                TOD.CambiarHorario(float.Parse(line));
+                TOD.CambiarHorario(float.Parse(line, CultureInfo.InvariantCulture));
             }
                                 
             if ((line = reader.ReadLine()) != null)
@@ -58,7 +59,7 @@ public partial class CharacterInputController : MonoBehaviour
 
             if ((line = reader.ReadLine()) != null)
             {
-                GrowingTrees.counter = float.Parse(line);
+                GrowingTrees.counter = float.Parse(line, CultureInfo.InvariantCulture);
             }
         }
     }

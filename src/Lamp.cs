@@ -85,11 +85,11 @@ public class Lamp : Prefab
 		} else if (direction == BlockDirection.Z_PLUS) {
 			rotAngle = new Vector3(270f,180,0);
 			lampMovement = new Vector3 (0f, -0.3f, 0.05f);
-			lightMovement = new Vector3 (0f, -0.15f, -0.01f);
+			lightMovement = new Vector3 (0f, -0.15f, -0.1f);
 		} else if (direction == BlockDirection.X_PLUS) {
 			rotAngle = new Vector3(270f,270,0);
 			lampMovement = new Vector3 (0.05f, -0.3f, 0);
-			lightMovement = new Vector3 (-0.1f, -0.3f, 0);
+			lightMovement = new Vector3 (-0.1f, -0.15f, 0);
 		} else if (direction == BlockDirection.Y_MINUS) {
 			rotAngle = new Vector3(90f,0,0);
 			lampMovement = new Vector3 (0, -0.1f, 0);

@@ -22,7 +22,7 @@ using UnityEngine;
 ///   Switch     hasLamp,lampX,lampY,lampZ
 ///   GrowingTree time
 /// PrefabExtension cells are not written: the Door or Bed they belong to puts them back on load.
-/// Floats are written and read with the current culture, as ReadPosition parses them.
+/// Floats are written with the invariant culture ('.' decimals), as ReadPosition parses them.
 /// </summary>
 public class MapSaver {
     const string POSITION_FILE = "position.txt";
@@ -39,12 +39,8 @@ public class MapSaver {
     }
 
     public void SavePosition(Vector3 position, Quaternion rotation) {
-        string text = position.x + "," + position.y + "," + position.z + ","
-            + rotation.w + "," + rotation.x + "," + rotation.y + "," + rotation.z + "\n"
-            + MapVersionTransform.VERSION + "\n"
-            + TOD.hora + "\n"
-            + WorldGenerator.SizeX + "," + WorldGenerator.SizeZ + "\n"
-            + GrowingTrees.counter + "\n";
+        string text = FormattableString.Invariant(
+            $"{position.x},{position.y},{position.z},{rotation.w},{rotation.x},{rotation.y},{rotation.z}\n{MapVersionTransform.VERSION}\n{TOD.hora}\n{WorldGenerator.SizeX},{WorldGenerator.SizeZ}\n{GrowingTrees.counter}\n");
         Directory.CreateDirectory(MainMenu.savePath);
         File.WriteAllText(MainMenu.savePath + POSITION_FILE, text);
     }

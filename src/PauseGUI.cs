@@ -52,7 +52,7 @@ public class PauseGUI : MonoBehaviour {
 		}
 		if(sensibilidadRotacion>5)
 		{
-			nuevaSensi=(sensibilidadRotacion-4)/2f;
+			nuevaSensi=(sensibilidadRotacion-2)/3f;
 		}
 		CharacterInputController.rotationSpeed.x=4*nuevaSensi;
 		CharacterInputController.rotationSpeed.y=5.5f*nuevaSensi;

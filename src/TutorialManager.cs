@@ -61,6 +61,8 @@ public class TutorialManager : MonoBehaviour
 		builder.RemoveBlock -= OnRemoveBlock;
 		builder.SelectBlock -= OnBlockSelect;
 		inventoryGUI.SelectInventoryBlock -= OnInventorySelectBlock;
+		inventoryGUI.OnInventoryShow -= OnInventoryShow;
+		inventoryGUI.OnInventoryHide -= OnInventoryHide;
 		timeElapsed = 0;
 		waiting = false;
 		distanceMoved = 0;

@@ -345,6 +345,23 @@ public class PlayingTests
     });
 
     [Fact]
+    public void TotalsKeptInPlayerPrefsGoToDataBinAtTheFirstPlay() => GameHarness.Run(() =>
+    {
+        string data = GameHarness.NewDataFolder();
+        GameHarness.Launch(data);
+        PlayerPrefs.SetInt("totalPutBlock", 5);
+        PlayerPrefs.SetInt("totalDigBlock", 7);
+        Click(Play);
+        Click(New);
+        Click(Create);
+        GameHarness.WaitForPlay();
+        // Killed before any pause: the next launch has data.bin alone.
+        GameHarness.NewWorld(0, data);
+        Key(KeyCode.Escape);
+        Assert.True(Sent("PUT_BLOCKS", 5) && Sent("REMOVED_BLOCKS", 7));
+    });
+
+    [Fact]
     public void PlayTimeAndPutDigCountsUnlockAchievementsAndTotalsAreKeptInDataBin() => GameHarness.Run(() =>
     {
         string data = GameHarness.NewDataFolder();

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -137,25 +138,36 @@ public class WorldTests
     {
         Run(() =>
         {
-            string data = NewDataFolder();
-            NewWorld(0, data);
-            Player.position += new Vector3(2.3f, 3f, -1.7f);
-            Player.rotation = Quaternion.Euler(0, 135, 0);
-            Engine.Frames(60);
-            Key(KeyCode.Escape);
-            Vector3 position = Player.position, forward = Player.forward;
-            float hour = TOD.hora, counter = GrowingTrees.counter;
-            Assert.True(hour > 7f && counter > 2f, "time runs while playing");
-            List<EnumBlocks?> blocks = Blocks();
-            string world = WorldName;
-            ClickButton(T(EnumWords.Menu));
-            WaitUntil(() => Shows(world));
+            // On a phone whose language writes decimals with a comma.
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                string data = NewDataFolder();
+                NewWorld(0, data);
+                Player.position += new Vector3(2.3f, 3f, -1.7f);
+                Player.rotation = Quaternion.Euler(0, 135, 0);
+                Engine.Frames(60);
+                Key(KeyCode.Escape);
+                Vector3 position = Player.position, forward = Player.forward;
+                float hour = TOD.hora, counter = GrowingTrees.counter;
+                Assert.True(hour > 7f && counter > 2f, "time runs while playing");
+                List<EnumBlocks?> blocks = Blocks();
+                string world = WorldName;
+                ClickButton(T(EnumWords.Menu));
+                WaitUntil(() => Shows(world));
 
-            RestartAndPlay(data, world);
-            Assert.Equal(blocks, Blocks());
-            Assert.True(Vector3.Distance(position, Player.position) < 0.001f && Vector3.Distance(forward, Player.forward) < 0.001f);
-            Assert.InRange(TOD.hora, hour, hour + 0.05f);
-            Assert.InRange(GrowingTrees.counter, counter, counter + 0.5f);
+                RestartAndPlay(data, world);
+                Assert.Equal(blocks, Blocks());
+                Assert.True(Vector3.Distance(position, Player.position) < 0.001f && Vector3.Distance(forward, Player.forward) < 0.001f);
+                Assert.InRange(TOD.hora, hour, hour + 0.05f);
+                Assert.InRange(GrowingTrees.counter, counter, counter + 0.5f);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+                CultureInfo.DefaultThreadCurrentCulture = null;
+            }
         });
     }
 
