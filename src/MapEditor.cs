@@ -55,6 +55,7 @@ public class MapEditor : MonoBehaviour
 	{
 		selectionRendering = GetComponent<SelectionRendering>();
 		inputReading = GetComponent<InputReading>();	
+		instance = this;
 		lockDigAndPut = true;
 		Debug.Log("no se ejecuta");
 		showToolBarLeft = true;
@@ -611,7 +612,7 @@ public class MapEditor : MonoBehaviour
 							{
 								// A linked lamp's position is written only if it lies inside the
 								// selection, stored relative to the selection origin in the
-								// reference frame. Otherwise the whole line becomes "-1,0".
+								// reference frame. Otherwise the line stays "type,direction".
 								bool xCond = sw.complementPos.x>=selectionInitPoint.x && (sw.complementPos.x < selectionInitPoint.x + selectionRendering.actualSelectionSize.x);
 								bool yCond = sw.complementPos.y>=selectionInitPoint.y && (sw.complementPos.y < selectionInitPoint.y + selectionRendering.actualSelectionSize.y);
 								bool zCond = sw.complementPos.z>=selectionInitPoint.z && (sw.complementPos.z < selectionInitPoint.z + selectionRendering.actualSelectionSize.z);
@@ -623,10 +624,6 @@ public class MapEditor : MonoBehaviour
 									exportedData += "," + complementReferencePoint.x;
 									exportedData += "," + complementReferencePoint.y;
 									exportedData += "," + complementReferencePoint.z;
-								}
-								else
-								{
-									exportedData = -1 + "," + 0;
 								}
 							}
 						}
@@ -651,10 +648,6 @@ public class MapEditor : MonoBehaviour
 									exportedData += "," + complementReferencePoint.y;
 									exportedData += "," + complementReferencePoint.z;
 								}
-								else
-								{
-									exportedData = -1 + "," + 0;
-								}
 							}
 						}
 						else if(blockType == EnumBlocks.GrowingTree)
@@ -673,13 +666,13 @@ public class MapEditor : MonoBehaviour
 		
 		string nuevoPath = stringBuilder.ToString();
 		try{
-			// Only IOException is caught. Other failures, such as a missing directory raising
-			// DirectoryNotFoundException, are caught only if that type derives from IOException.
+			// Only IOException is caught; DirectoryNotFoundException derives from it.
 			using (StreamWriter outfile = new StreamWriter(exportPath+exportFileName + ".dat")){
                 outfile.Write(nuevoPath);
 			}
 		}catch(System.IO.IOException e){
 			Debug.Log("entro al catch: " + e.Message);
+			legendText = "Error al exportar: " + e.Message;
 		}
 	}
 	
@@ -746,8 +739,8 @@ public class MapEditor : MonoBehaviour
 								}
 								else if(type == EnumBlocks.Switch )
 								{
-									// A switch line with only two fields, including the "-1,0"
-									// written for an out-of-selection link, gets no link.
+									// A switch line with only two fields, as written for an
+									// out-of-selection link, gets no link.
 									if(split.Length>2)
 									{
 										int complementX = int.Parse(split[2]);
@@ -805,8 +798,8 @@ public class MapEditor : MonoBehaviour
 		
 	/// <summary>
 	/// Loads the chosen file into importData and sets importSelectionSize from its header. With no
-	/// file chosen, the first file in the folder is used. On an IOException the list stays empty,
-	/// and the previous import size is kept.
+	/// file chosen, the first file in the folder is used. On an IOException the previous data and
+	/// size are kept.
 	/// </summary>
 	public void ReadImportData()
 	{
@@ -839,7 +832,9 @@ public class MapEditor : MonoBehaviour
 			}
 		}
 		catch(System.IO.IOException)
-		{}
+		{
+			return;
+		}
 
 		importData = lines;
 		
@@ -921,8 +916,7 @@ public class MapEditor : MonoBehaviour
 	
 	/// <summary>
 	/// Directions are listed clockwise as seen from above: Z_PLUS, X_PLUS, Z_MINUS, X_MINUS. Any
-	/// direction not in the list, such as Y_MINUS for anchored blocks, returns index 0 and so is
-	/// treated as Z_PLUS.
+	/// direction not in the list, such as Y_MINUS for anchored blocks, returns index 0.
 	/// </summary>
 	int GetDirectionIndex(BlockDirection direction)
 	{
@@ -940,7 +934,7 @@ public class MapEditor : MonoBehaviour
 	/// Rotates `blockDirection` by the quarter turns that take `sourceDirection` to
 	/// `destinationDirection`. For example, going from source Z_PLUS (index 0) to destination
 	/// Z_MINUS (index 2) counts 2 steps, so a block facing X_PLUS (index 1) ends up facing X_MINUS
-	/// (index 3). A vertical block direction comes out as a horizontal one, because its index is 0.
+	/// (index 3). A vertical block direction is kept as it is.
 	/// </summary>
 	private BlockDirection RotateBlockDirection(BlockDirection sourceDirection, BlockDirection blockDirection, BlockDirection destinationDirection)
 	{
@@ -955,6 +949,8 @@ public class MapEditor : MonoBehaviour
 				ci = directionsArray.Length -1;
 		}
 		int bi = GetDirectionIndex(blockDirection);
+		if(directionsArray[bi] != blockDirection)
+			return blockDirection;
 		// Wraps the index back into 0..3. Both bi and steps are at most 3, so a single subtraction
 		// of 4 is enough.
 		if(bi+steps > 3)

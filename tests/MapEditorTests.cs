@@ -46,7 +46,7 @@ public class MapEditorTests
 
     /// <summary>
     /// A new world made flat and saved, the player at 16,11.5,16 looking +z at 16,10,18; the house (Dirt, open door,
-    /// lamp, switch, sapling) at x 15..17 y 10..11 z 18..19; the editor, aimed by its first tap (copy).
+    /// lamp, switch, sapling, a light on the floor) at x 15..17 y 10..11 z 18..19; the editor, aimed by its first tap (copy).
     /// </summary>
     static SelectionRendering Flat(string data = null, bool house = false)
     {
@@ -67,6 +67,7 @@ public class MapEditorTests
             Put(EnumBlocks.Lamp, 16, 11, 19, BlockDirection.X_PLUS);
             Put(EnumBlocks.Switch, 17, 11, 18);
             Put(EnumBlocks.GrowingTree, 17, 11, 19);
+            Put(EnumBlocks.Light, 16, 11, 18, BlockDirection.Y_MINUS);
         }
         Keys(Plus);
         Tap();
@@ -82,6 +83,7 @@ public class MapEditorTests
         Assert.Equal(EnumBlocks.PrefabExtension, TypeAt(18, 12, 17));
         Assert.True(Part<Lamp>(19, 11, 16).on && Part<Switch>(18, 11, 15).hasLamp);
         Assert.Equal(saplingTime, Part<GrowingTree>(19, 11, 15).time);
+        Assert.Equal(BlockDirection.Y_MINUS, At(18, 11, 16).GetDirection());
     }
 
     static Vector3 Square(int n, int corner) { return Editor().transform.Find("Selection/Square" + n).GetComponent<LineRenderer>().GetPosition(corner); }
@@ -94,6 +96,7 @@ public class MapEditorTests
             GameHarness.NewWorld();
             Keys(Plus, Plus);
             Assert.Single(Object.FindObjectsOfType(typeof(MapEditor)));
+            Assert.Same(Editor(), MapEditor.Instance);
             InputReading input = Editor().GetComponent<InputReading>();
             Assert.True(MapEditor.lockDigAndPut);
             // Digits pick a tool (import, with nothing exported yet, reads no file and throws nothing); after Tab, a
@@ -255,6 +258,16 @@ public class MapEditorTests
             Engine.Frames(2);
             GameHarness.ClickButton("Exportar");
             Assert.Equal(lines, File.ReadAllLines(folder + "noname.dat"));
+
+            // A link out of the selection is left off the line: the lamp without its switch, then the switch without its lamp.
+            Keys(X, I);
+            Tap();
+            GameHarness.ClickButton("Exportar");
+            Assert.Equal(Cell(EnumBlocks.Lamp, BlockDirection.X_PLUS) + ",1", File.ReadAllLines(folder + "noname.dat")[8]);
+            Keys(O, Z, I);
+            Tap();
+            GameHarness.ClickButton("Exportar");
+            Assert.Equal(Cell(EnumBlocks.Switch, BlockDirection.Z_PLUS), File.ReadAllLines(folder + "noname.dat")[6]);
 
             // V lists the folder; a click reads a file; a tap rebuilds it, turned.
             Keys(Alpha4, V);
