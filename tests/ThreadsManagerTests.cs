@@ -45,4 +45,17 @@ public class ThreadsManagerTests
             Assert.Equal("made on main", ((GameObject)result).name);
         });
     }
+
+    [Fact]
+    public void AThreadWithAnArgumentInSafeModeRunsWithIt()
+    {
+        GameHarness.Run(() =>
+        {
+            GameHarness.Launch();
+            object received = null;
+            Thread worker = ThreadsManager.StartThread(argument => { received = argument; }, "chunk 3", ThreadPriority.Normal, true);
+            worker.Join(1000);
+            Assert.Equal("chunk 3", received);
+        });
+    }
 }

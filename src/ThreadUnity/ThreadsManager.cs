@@ -170,15 +170,20 @@ namespace ThreadUnity
 
             foreach (Thread thread in startedThreads)
             {
-                thread.Abort();
+                // Only a thread still running is aborted; one that has ended has nothing to stop.
+                if (thread.IsAlive)
+                    thread.Abort();
             }
             startedThreads.Clear();
 
-            foreach (ExecInMainThreadAction action in executeListActions)
+            lock (executeListActions)
             {
-                action.Abort();
+                foreach (ExecInMainThreadAction action in executeListActions)
+                {
+                    action.Abort();
+                }
+                executeListActions.Clear();
             }
-            executeListActions.Clear();
 
             running = true;
         }
@@ -267,6 +272,7 @@ namespace ThreadUnity
 
             thread.Priority = priority;
             thread.Start();
+            startedThreads.Add(thread);
 
             return thread;
         }
@@ -278,11 +284,11 @@ namespace ThreadUnity
 
             if (safeMode)
             {
-                thread = new Thread(delegate ()
+                thread = new Thread(delegate (object parameter)
                 {
                     try
                     {
-                        targetMethod(threadParameter);
+                        targetMethod(parameter);
                     }
                     catch (System.Exception err)
                     {
@@ -297,6 +303,7 @@ namespace ThreadUnity
 
             thread.Priority = priority;
             thread.Start(threadParameter);
+            startedThreads.Add(thread);
 
             return thread;
         }
