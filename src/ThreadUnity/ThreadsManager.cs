@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using System.Runtime.InteropServices;
 using System.Threading;
 
 namespace ThreadUnity
@@ -242,11 +241,10 @@ namespace ThreadUnity
         }
 
         /// <summary>
-        /// Optional and DefaultParameterValue let callers omit priority, which then defaults to
-        /// Normal. Safe mode wraps the target so an exception is logged instead of escaping the
-        /// thread.
+        /// Priority defaults to Normal. Safe mode wraps the target so an exception is logged instead
+        /// of escaping the thread.
         /// </summary>
-        public static Thread StartThread(ThreadStart targetMethod, [Optional, DefaultParameterValue(ThreadPriority.Normal)]ThreadPriority priority, bool safeMode = false)
+        public static Thread StartThread(ThreadStart targetMethod, ThreadPriority priority = ThreadPriority.Normal, bool safeMode = false)
         {
             Init();
             Thread thread = null;
@@ -277,7 +275,7 @@ namespace ThreadUnity
             return thread;
         }
 
-        public static Thread StartThread(ParameterizedThreadStart targetMethod, object threadParameter, [Optional, DefaultParameterValue(ThreadPriority.Normal)] ThreadPriority priority, bool safeMode = false)
+        public static Thread StartThread(ParameterizedThreadStart targetMethod, object threadParameter, ThreadPriority priority = ThreadPriority.Normal, bool safeMode = false)
         {
             Init();
             Thread thread = null;
