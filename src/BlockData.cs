@@ -41,7 +41,7 @@ public struct BlockData {
             // Unity objects must be created on the main thread. The object starts inactive until
             // Prefab.OnStart and later code enable it.
             associatedObject = ThreadsManager.ExecInMainThreadReturn (delegate() {
-                GameObject obj = Object.Instantiate (PrefabList.Load (name), worldPos, Quaternion.identity) as GameObject;
+                GameObject obj = Object.Instantiate (PrefabList.Load (name), worldPos, Quaternion.identity);
                 obj.transform.parent = Map.Instance.ParentItems.transform;
                 obj.SetActive (false);
                 obj.GetComponent<Prefab> ().OnStart (prefab, direction, dim, newBlock);

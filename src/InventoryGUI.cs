@@ -356,7 +356,7 @@ public class InventoryGUI : MonoBehaviour
                 // both.
                 objetoMano.mesh = null;
 
-                UnityEngine.GameObject trigger = (UnityEngine.GameObject)Instantiate(PrefabList.Load("ObjetosMano/Mano" + ((PrefabBlock)block).GetPrefabName()), objetoMano.transform.position, objetoMano.transform.rotation);
+                GameObject trigger = Instantiate(PrefabList.Load("ObjetosMano/Mano" + ((PrefabBlock)block).GetPrefabName()), objetoMano.transform.position, objetoMano.transform.rotation);
                 trigger.transform.parent = objetoMano.gameObject.transform;
                 trigger.transform.localScale = new Vector3(1, 1, 1);
             }

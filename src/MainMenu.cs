@@ -225,8 +225,8 @@ public class MainMenu : MonoBehaviour {
                         readTemplatesData();
                         templates = GetTemplateNames();
                         int thisHeight = 69;
-                        scrollPosition = GUI.BeginScrollView(new Rect(160, 94, 750, 403), scrollPosition, new Rect(0, 0, 665, (int)templates.Length * (thisHeight + 15) + 131));
-                        if (GUI.Button(new Rect(0, 36, 420, (int)thisHeight), LanguageSet.GetText(EnumWords.Random), StyleSet.Instance.botonGrande))
+                        scrollPosition = GUI.BeginScrollView(new Rect(160, 94, 750, 403), scrollPosition, new Rect(0, 0, 665, templates.Length * (thisHeight + 15) + 131));
+                        if (GUI.Button(new Rect(0, 36, 420, thisHeight), LanguageSet.GetText(EnumWords.Random), StyleSet.Instance.botonGrande))
                         {
                             Analitycs.EnviarPantalla("CambiarTemplate");
                             selectedTemplateIndex = -1;
@@ -235,7 +235,7 @@ public class MainMenu : MonoBehaviour {
                         for (int i = 0; i < templates.Length; i++)
                         {
 
-                            Rect templateButton = new Rect(0, (int)thisHeight + 51 + i * ((int)thisHeight + 15), 420, (int)thisHeight);
+                            Rect templateButton = new Rect(0, thisHeight + 51 + i * (thisHeight + 15), 420, thisHeight);
 
                             if (GUI.Button(templateButton, templates[i], StyleSet.Instance.botonGrande))
                             {
@@ -468,7 +468,7 @@ public class MainMenu : MonoBehaviour {
             for(int i = 0; i < chars.Length; i++)
             {
                 char charActual = chars[i];
-                int code = (int)charActual;
+                int code = charActual;
 
                 bool condNumeros = code > 47 && code < 58;
                 bool condMayusculas = code > 64 && code < 91;

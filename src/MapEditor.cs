@@ -260,7 +260,7 @@ public class MapEditor : MonoBehaviour
 	}
 	void ActionRight()
 	{
-		switch((int)inputReading.toolBarLeftFocus)
+		switch(inputReading.toolBarLeftFocus)
 		{
 			case (int)ToolBarLeftTools.addRemove:
 				EditBlocksBatch(false);
@@ -592,7 +592,7 @@ public class MapEditor : MonoBehaviour
 
 					}
 						// Insertamos en el file la posición del bloque en cuestión
-						exportedData = ((int)blockType) + "," + ((int) (byte) blockDirection);
+						exportedData = ((int)blockType) + "," + ((int) blockDirection);
 					
 						if(blockType.ToString().Length>3 && blockType.ToString().Substring(0, 4)=="Door" )
 						{
@@ -708,8 +708,7 @@ public class MapEditor : MonoBehaviour
 						string[] split = line.Split(',');
                         EnumBlocks type = (EnumBlocks) int.Parse(split[0]);
 
-                        // BlockDirection uses a byte enum, so the parsed int is cast to byte first
-						BlockDirection blockDirection = (BlockDirection) (byte) int.Parse(split[1]) ;
+						BlockDirection blockDirection = (BlockDirection) int.Parse(split[1]) ;
                         
 						Vector3i referencePoint = referencePositionToCurrent(i, j, k, selectionRendering.selectionSize, currentDirection);
 						Vector3i dropPoint = new Vector3i(Mathf.RoundToInt(selectionInitPoint.x +0.5f), Mathf.RoundToInt(selectionInitPoint.y +0.5f), Mathf.RoundToInt(selectionInitPoint.z +0.5f)) + referencePoint;
@@ -854,7 +853,7 @@ public class MapEditor : MonoBehaviour
 	{
 		if(prefabInstance==null)
 		{
-			prefabInstance = UnityEngine.GameObject.Instantiate( PrefabList.Load("MapEditor") ) as GameObject;
+			prefabInstance = Instantiate( PrefabList.Load("MapEditor") );
 		}
 	}
 	

@@ -63,7 +63,7 @@ public class MapSaver {
                         continue;
                     }
                     text.Append(x).Append(',').Append(y).Append(',').Append(z).Append(',');
-                    text.Append((int)type).Append(',').Append((int)(byte)data.GetDirection());
+                    text.Append((int)type).Append(',').Append((int)data.GetDirection());
                     if (data.block is PrefabBlock) {
                         text.Append(GetPrefabState(type, data.associatedObject));
                     }
@@ -94,7 +94,7 @@ public class MapSaver {
                 chunk.position.y * Chunk.SIZE + int.Parse(values[1]),
                 chunk.position.z * Chunk.SIZE + int.Parse(values[2]));
             EnumBlocks type = (EnumBlocks)int.Parse(values[3]);
-            BlockDirection direction = (BlockDirection)(byte)int.Parse(values[4]);
+            BlockDirection direction = (BlockDirection)int.Parse(values[4]);
             Block block = blockSet.GetBlock(type);
             if (block is PrefabBlock) {
                 ThreadsManager.ExecInMainThread(delegate() {

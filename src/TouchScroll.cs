@@ -41,7 +41,7 @@ public class TouchScroll : MonoBehaviour
         // Screen pixels per resolution unit, used to scale the pixel movement thresholds. A screen
         // 1920 wide over resolution 960 gives 2, so a tap allows under 4 px of movement and a dig
         // under 11 px.
-        proporcion = (float)Screen.width / resolucion.x;
+        proporcion = Screen.width / resolucion.x;
 
     }
 
