@@ -50,11 +50,11 @@ public class Bed : Prefab
     public void SetDirection()
     {
         if (direction == BlockDirection.X_PLUS) {
-            this.transform.Rotate (new UnityEngine.Vector3(0, 90, 0));
+            this.transform.Rotate (new Vector3(0, 90, 0));
         }else if (direction == BlockDirection.Z_MINUS) {
-            this.transform.Rotate (new UnityEngine.Vector3(0, 180, 0));
+            this.transform.Rotate (new Vector3(0, 180, 0));
         }else if (direction == BlockDirection.X_MINUS) {
-            this.transform.Rotate (new UnityEngine.Vector3(0, 270, 0));
+            this.transform.Rotate (new Vector3(0, 270, 0));
         }
     }
 

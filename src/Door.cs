@@ -84,11 +84,11 @@ public class Door : Prefab
     public void SetDirection()
     {
         if (direction == BlockDirection.X_MINUS) {
-            this.transform.Rotate (new UnityEngine.Vector3(0, 90, 0));
+            this.transform.Rotate (new Vector3(0, 90, 0));
         } else if (direction == BlockDirection.Z_PLUS) {
-            this.transform.Rotate (new UnityEngine.Vector3(0, 180, 0));
+            this.transform.Rotate (new Vector3(0, 180, 0));
         } else if (direction == BlockDirection.X_PLUS) {
-            this.transform.Rotate (new UnityEngine.Vector3(0, 270, 0));
+            this.transform.Rotate (new Vector3(0, 270, 0));
         }
     }
 
@@ -156,23 +156,23 @@ public class Door : Prefab
     /// </summary>
     public void Pivot(int PivotDirection)
     {
-        this.transform.GetChild (0).Rotate (new UnityEngine.Vector3(0, 90 * PivotDirection, 0));
+        this.transform.GetChild (0).Rotate (new Vector3(0, 90 * PivotDirection, 0));
     }
     
     public void SetClockwiseOpening(BlockDirection direction)
     {
         // Flips the leaf and shifts it 0.9 units across the opening so it hinges on the other
         // side. The shift axis follows direction; X_PLUS and any unlisted direction use +z.
-        this.transform.GetChild(0).Rotate (new UnityEngine.Vector3(0, -180, 0));
+        this.transform.GetChild(0).Rotate (new Vector3(0, -180, 0));
         
         if (direction == BlockDirection.Z_MINUS) {
-            this.transform.GetChild(0).position += new UnityEngine.Vector3(0.9f, 0f, 0f);
+            this.transform.GetChild(0).position += new Vector3(0.9f, 0f, 0f);
         } else if (direction == BlockDirection.Z_PLUS) {
-            this.transform.GetChild(0).position += new UnityEngine.Vector3(-0.9f, 0f, 0f);
+            this.transform.GetChild(0).position += new Vector3(-0.9f, 0f, 0f);
         } else if (direction == BlockDirection.X_MINUS) {
-            this.transform.GetChild(0).position += new UnityEngine.Vector3(0f, 0f, -0.9f);
+            this.transform.GetChild(0).position += new Vector3(0f, 0f, -0.9f);
         } else {
-            this.transform.GetChild(0).position += new UnityEngine.Vector3(0f, 0f, 0.9f);
+            this.transform.GetChild(0).position += new Vector3(0f, 0f, 0.9f);
         }
         
         clockwiseOpening = true;

@@ -35,11 +35,11 @@ public class FenceDoor : Prefab
 	public void SetDirection()
 	{
 		if (direction == BlockDirection.X_MINUS) {
-			this.transform.Rotate (new UnityEngine.Vector3(0, 90, 0));
+			this.transform.Rotate (new Vector3(0, 90, 0));
 		} else if (direction == BlockDirection.Z_PLUS) {
-			this.transform.Rotate (new UnityEngine.Vector3(0, 180, 0));
+			this.transform.Rotate (new Vector3(0, 180, 0));
 		} else if (direction == BlockDirection.X_PLUS) {
-			this.transform.Rotate (new UnityEngine.Vector3(0, 270, 0));
+			this.transform.Rotate (new Vector3(0, 270, 0));
 		}
 	}
 
@@ -69,8 +69,8 @@ public class FenceDoor : Prefab
 		
 		// The two leaves turn 90 degrees in opposite directions. Close reverses both, so open must
 		// match the leaves' actual pose.
-		this.transform.GetChild (0).Rotate (new UnityEngine.Vector3(0, 90, 0));
-		this.transform.GetChild (1).Rotate (new UnityEngine.Vector3(0, -90, 0));
+		this.transform.GetChild (0).Rotate (new Vector3(0, 90, 0));
+		this.transform.GetChild (1).Rotate (new Vector3(0, -90, 0));
 
 		open = true;
 	}
@@ -82,8 +82,8 @@ public class FenceDoor : Prefab
 			SfxPlayer.Instance.PlaySfx(doorClose);
 		}
 
-		this.transform.GetChild (0).Rotate (new UnityEngine.Vector3(0, -90, 0));
-		this.transform.GetChild (1).Rotate (new UnityEngine.Vector3(0, 90, 0));
+		this.transform.GetChild (0).Rotate (new Vector3(0, -90, 0));
+		this.transform.GetChild (1).Rotate (new Vector3(0, 90, 0));
 
 		open = false;    
 	}

@@ -15,11 +15,11 @@ public class Ladder : Prefab
 	public void SetDirection(BlockDirection direction)
 	{
 		if (direction == BlockDirection.X_MINUS) {
-			this.transform.Rotate (new UnityEngine.Vector3(0, 90, 0));
+			this.transform.Rotate (new Vector3(0, 90, 0));
 		} else if (direction == BlockDirection.Z_PLUS) {
-			this.transform.Rotate (new UnityEngine.Vector3(0, 180, 0));
+			this.transform.Rotate (new Vector3(0, 180, 0));
 		} else if (direction == BlockDirection.X_PLUS) {
-			this.transform.Rotate (new UnityEngine.Vector3(0, 270, 0));
+			this.transform.Rotate (new Vector3(0, 270, 0));
 		}
 	}
 }
