@@ -134,7 +134,6 @@ public class GameSetup : MonoBehaviour {
 
 	public static bool IsSignInGooglePlay(){
 		AndroidJavaClass jc = new AndroidJavaClass("com.game.LoadLibraries"); 
-		bool result = jc.CallStatic<bool>("IsSignInGooglePlayUnity");	
-		return result;
+		return jc.CallStatic<bool>("IsSignInGooglePlayUnity");
 	}
 }

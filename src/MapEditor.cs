@@ -390,8 +390,7 @@ public class MapEditor : MonoBehaviour
 	/// </summary>
 	void paste(bool importedObject)
 	{
-		Vector3i realSelectionSize = Vector3i.zero;
-		realSelectionSize = copiedSelectionSize;
+		Vector3i realSelectionSize = copiedSelectionSize;
 		// For an X facing, the copy's X and Z extents swap in world space.
 		if(copiedDirection == BlockDirection.X_MINUS || copiedDirection == BlockDirection.X_PLUS)
 		{
@@ -664,11 +663,10 @@ public class MapEditor : MonoBehaviour
 			}
 		}
 		
-		string nuevoPath = stringBuilder.ToString();
 		try{
 			// Only IOException is caught; DirectoryNotFoundException derives from it.
 			using (StreamWriter outfile = new StreamWriter(exportPath+exportFileName + ".dat")){
-                outfile.Write(nuevoPath);
+                outfile.Write(stringBuilder.ToString());
 			}
 		}catch(System.IO.IOException e){
 			Debug.Log("entro al catch: " + e.Message);
@@ -693,7 +691,6 @@ public class MapEditor : MonoBehaviour
 		
 		int maxX = tempSelSize.x, maxY = tempSelSize.y, maxZ = tempSelSize.z;
 		
-		int linesReaden = 0;
 		newSave = true;
 		
 		for(int i = 0; i < maxX; i++)
@@ -787,7 +784,6 @@ public class MapEditor : MonoBehaviour
 							ReplaceBlock(importedBlock, dropPoint, false);
 						}
 					}
-					linesReaden++;
 				}
 			}
 		}

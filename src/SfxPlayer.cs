@@ -14,7 +14,7 @@ public class SfxPlayer : MonoBehaviour
 		get {
 			if (instance == null) {
 				// The new object's Awake sets instance, so the getter returns it after this line.
-				GameObject audioPlayer = Instantiate (PrefabList.Load ("AudioPlayer")) as GameObject;
+				Instantiate (PrefabList.Load ("AudioPlayer"));
 			}
 			return instance;
 		}
@@ -36,7 +36,7 @@ public class SfxPlayer : MonoBehaviour
 	public void Awake ()
 	{
 			// Defaults to on when nothing has been saved yet.
-			soundActive = (PlayerPrefs.GetInt ("soundActive", 1) == 1) ? true : false;
+			soundActive = PlayerPrefs.GetInt ("soundActive", 1) == 1;
 						instance = this;
 						// Keeps the player, and so the cached instance, alive across scene loads.
 						DontDestroyOnLoad (this);

@@ -202,8 +202,7 @@ public class TNTExplosions : MonoBehaviour
         // is sqrt(8 + 1) = 3.
         float xz = Mathf.Sqrt(_z * _z + _x * _x);
         int _y = Mathf.Abs(y - pos.y);
-        float ratioTemp = Mathf.Sqrt(xz * xz + _y * _y);
-        return ratioTemp;
+        return Mathf.Sqrt(xz * xz + _y * _y);
     }
 
     //Misexpanded function for digging some blcok
