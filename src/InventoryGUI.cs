@@ -356,9 +356,9 @@ public class InventoryGUI : MonoBehaviour
                 // both.
                 objetoMano.mesh = null;
 
-                GameObject trigger = Instantiate(PrefabList.Load("ObjetosMano/Mano" + ((PrefabBlock)block).GetPrefabName()), objetoMano.transform.position, objetoMano.transform.rotation);
-                trigger.transform.parent = objetoMano.gameObject.transform;
-                trigger.transform.localScale = new Vector3(1, 1, 1);
+                GameObject handModel = Instantiate(PrefabList.Load("ObjetosMano/Mano" + ((PrefabBlock)block).GetPrefabName()), objetoMano.transform.position, objetoMano.transform.rotation);
+                handModel.transform.parent = objetoMano.gameObject.transform;
+                handModel.transform.localScale = new Vector3(1, 1, 1);
             }
             else
                 objetoMano.mesh = block.Build().ToMesh(null);

@@ -480,17 +480,17 @@ public class MainMenu : MonoBehaviour {
             
             newWorldName = name;
 
-            bool hashCode = true;
-            for (int i = 0; i < worlds.Count && hashCode; i++)
+            bool unique = true;
+            for (int i = 0; i < worlds.Count && unique; i++)
             {
                 string nombreMundoActual = worlds[i].name;
                 if (newWorldName.ToLower().Trim() == nombreMundoActual.ToLower())
                 {
-                    hashCode = false;
+                    unique = false;
                 }
             }
 
-            if (!hashCode)
+            if (!unique)
             {
                 return false;
             }

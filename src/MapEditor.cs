@@ -628,20 +628,20 @@ public class MapEditor : MonoBehaviour
 						}
 						else if(blockType == EnumBlocks.Lamp)
 						{
-							Lamp ps = blockToExport.associatedObject.GetComponent<Lamp>();
-							if(ps.on)
+							Lamp lamp = blockToExport.associatedObject.GetComponent<Lamp>();
+							if(lamp.on)
 								exportedData+=",1";
 							else
 								exportedData+=",0";
-							if(ps.hasSwitch)
+							if(lamp.hasSwitch)
 							{
-								bool xCond = ps.complementPos.x>=selectionInitPoint.x && (ps.complementPos.x < selectionInitPoint.x + selectionRendering.actualSelectionSize.x);
-								bool yCond = ps.complementPos.y>=selectionInitPoint.y && (ps.complementPos.y < selectionInitPoint.y + selectionRendering.actualSelectionSize.y);
-								bool zCond = ps.complementPos.z>=selectionInitPoint.z && (ps.complementPos.z < selectionInitPoint.z + selectionRendering.actualSelectionSize.z);
+								bool xCond = lamp.complementPos.x>=selectionInitPoint.x && (lamp.complementPos.x < selectionInitPoint.x + selectionRendering.actualSelectionSize.x);
+								bool yCond = lamp.complementPos.y>=selectionInitPoint.y && (lamp.complementPos.y < selectionInitPoint.y + selectionRendering.actualSelectionSize.y);
+								bool zCond = lamp.complementPos.z>=selectionInitPoint.z && (lamp.complementPos.z < selectionInitPoint.z + selectionRendering.actualSelectionSize.z);
 								if (xCond && yCond && zCond)
 								{
 									Vector3i initPoint = new Vector3i( (int) Mathf.Round(selectionInitPoint.x +0.5f),  (int) Mathf.Round(selectionInitPoint.y +0.5f),  (int) Mathf.Round(selectionInitPoint.z +0.5f));
-									Vector3i newComplementPosition = ps.complementPos - initPoint;
+									Vector3i newComplementPosition = lamp.complementPos - initPoint;
 									Vector3i complementReferencePoint = currentPositionToReference(newComplementPosition.x,newComplementPosition.y, newComplementPosition.z, selectionRendering.actualSelectionSize, currentDirection);
 									exportedData += "," + complementReferencePoint.x;
 									exportedData += "," + complementReferencePoint.y;
@@ -740,10 +740,10 @@ public class MapEditor : MonoBehaviour
 									if(split.Length>2)
 									{
 										int complementX = int.Parse(split[2]);
-										int complementy = int.Parse(split[3]);
-										int complementz = int.Parse(split[4]);
+										int complementY = int.Parse(split[3]);
+										int complementZ = int.Parse(split[4]);
 										Vector3i initPoint = new Vector3i( (int) Mathf.Round(selectionInitPoint.x +0.5f),  (int) Mathf.Round(selectionInitPoint.y +0.5f),  (int) Mathf.Round(selectionInitPoint.z +0.5f));
-										Vector3i complementPosition = new Vector3i( complementX,  complementy,  complementz);//complementPosition será el punto de mayor componente en el eje seleccionado (al estar en formato de bloque no se le suma ningun valor, pues initPoint esta en la esquina inferior izquierda, menor punto.
+										Vector3i complementPosition = new Vector3i( complementX,  complementY,  complementZ);//complementPosition será el punto de mayor componente en el eje seleccionado (al estar en formato de bloque no se le suma ningun valor, pues initPoint esta en la esquina inferior izquierda, menor punto.
 										Vector3i newComplementPosition = referencePositionToCurrent(complementPosition.x, complementPosition.y, complementPosition.z, selectionRendering.selectionSize, currentDirection);
 										importedBlock.associatedObject.GetComponent<Switch>().complementPos = newComplementPosition + initPoint;
 										importedBlock.associatedObject.GetComponent<Switch>().hasLamp = true;
@@ -757,10 +757,10 @@ public class MapEditor : MonoBehaviour
 										if(split.Length>3)
 										{
 											int complementX = int.Parse(split[3]);
-											int complements = int.Parse(split[4]);
-											int complementz = int.Parse(split[5]);
+											int complementY = int.Parse(split[4]);
+											int complementZ = int.Parse(split[5]);
 											Vector3i initPoint = new Vector3i( (int) Mathf.Round(selectionInitPoint.x +0.5f),  (int) Mathf.Round(selectionInitPoint.y +0.5f),  (int) Mathf.Round(selectionInitPoint.z +0.5f));
-											Vector3i complementPosition = new Vector3i( complementX,  complements,  complementz);//complementPosition será el punto de mayor componente en el eje seleccionado (al estar en formato de bloque no se le suma ningun valor, pues initPoint esta en la esquina inferior izquierda, menor punto.
+											Vector3i complementPosition = new Vector3i( complementX,  complementY,  complementZ);//complementPosition será el punto de mayor componente en el eje seleccionado (al estar en formato de bloque no se le suma ningun valor, pues initPoint esta en la esquina inferior izquierda, menor punto.
 											Vector3i newComplementPosition = referencePositionToCurrent(complementPosition.x, complementPosition.y, complementPosition.z, selectionRendering.selectionSize, currentDirection);
 											importedBlock.associatedObject.GetComponent<Lamp>().complementPos = newComplementPosition + initPoint;
 										}

@@ -17,8 +17,8 @@ public class TNTExplosions : MonoBehaviour
     //Counter of explosions made
     private int explosionsCounter = 0;
 
-    //Ratio of the explosion (how many blocks aproximately will be blasted)
-    private int ratio = 4;
+    //Radius of the explosion (how many blocks aproximately will be blasted)
+    private int radius = 4;
 
 	// Use this for initialization
 	void Awake ()
@@ -92,7 +92,7 @@ public class TNTExplosions : MonoBehaviour
         Object.Instantiate(explosionSphere, (Vector3)pos, Quaternion.identity);
 
         //Calculate the sphere shaped explosion
-        for (int i = 0; i <= ratio; i++)
+        for (int i = 0; i <= radius; i++)
         {
             // Each pass i visits the surface of the cube of half-size i. It covers the whole x =
             // -i and x = i faces, then the y faces and z faces without the cells already visited.
@@ -103,10 +103,10 @@ public class TNTExplosions : MonoBehaviour
             {
                 for (int _z = -i; _z <= i; _z++)
                 {
-                    // The distance test trims the cube's corners. With ratio 4, offset (4,0,0)
+                    // The distance test trims the cube's corners. With radius 4, offset (4,0,0)
                     // gives 4 and is dug, while offset (3,3,0) gives about 4.24 and is not.
-                    float ratioTemp = GetHypotenuse(x + _x, y + _y, z + _z, pos);
-                    if (ratioTemp <= ratio)
+                    float distance = GetHypotenuse(x + _x, y + _y, z + _z, pos);
+                    if (distance <= radius)
                     {
                         Vector3i explodePos = new Vector3i(x + _x, y + _y, z + _z);
                         miniDig(explodePos);
@@ -119,8 +119,8 @@ public class TNTExplosions : MonoBehaviour
             {
                 for (int _z = -i; _z <= i; _z++)
                 {
-                    float ratioTemp = GetHypotenuse(x + _x, y + _y, z + _z, pos);
-                    if (ratioTemp <= ratio)
+                    float distance = GetHypotenuse(x + _x, y + _y, z + _z, pos);
+                    if (distance <= radius)
                     {
                         Vector3i explodePos = new Vector3i(x + _x, y + _y, z + _z);
                         miniDig(explodePos);
@@ -132,8 +132,8 @@ public class TNTExplosions : MonoBehaviour
             {
                 for (int _z = -i; _z <= i; _z++)
                 {
-                    float ratioTemp = GetHypotenuse(x + _x, y + _y, z + _z, pos);
-                    if (ratioTemp <= ratio)
+                    float distance = GetHypotenuse(x + _x, y + _y, z + _z, pos);
+                    if (distance <= radius)
                     {
                         Vector3i explodePos = new Vector3i(x + _x, y + _y, z + _z);
                         miniDig(explodePos);
@@ -145,8 +145,8 @@ public class TNTExplosions : MonoBehaviour
             {
                 for (int _z = -i; _z <= i; _z++)
                 {
-                    float ratioTemp = GetHypotenuse(x + _x, y + _y, z + _z, pos);
-                    if (ratioTemp <= ratio)
+                    float distance = GetHypotenuse(x + _x, y + _y, z + _z, pos);
+                    if (distance <= radius)
                     {
                         Vector3i explodePos = new Vector3i(x + _x, y + _y, z + _z);
                         miniDig(explodePos);
@@ -158,8 +158,8 @@ public class TNTExplosions : MonoBehaviour
             {
                 for (_y = -i + 1; _y <= i - 1; _y++)
                 {
-                    float ratioTemp = GetHypotenuse(x + _x, y + _y, z + _z1, pos);
-                    if (ratioTemp <= ratio)
+                    float distance = GetHypotenuse(x + _x, y + _y, z + _z1, pos);
+                    if (distance <= radius)
                     {
                         Vector3i explodePos = new Vector3i(x + _x, y + _y, z + _z1);
                         miniDig(explodePos);
@@ -171,8 +171,8 @@ public class TNTExplosions : MonoBehaviour
             {
                 for (_y = -i + 1; _y <= i - 1; _y++)
                 {
-                    float ratioTemp = GetHypotenuse(x + _x, y + _y, z + _z1, pos);
-                    if (ratioTemp <= ratio)
+                    float distance = GetHypotenuse(x + _x, y + _y, z + _z1, pos);
+                    if (distance <= radius)
                     {
                         Vector3i explodePos = new Vector3i(x + _x, y + _y, z + _z1);
                         miniDig(explodePos);
@@ -182,10 +182,10 @@ public class TNTExplosions : MonoBehaviour
         }
 
         //Dig the TNT
-        float finalRatio = GetHypotenuse(x, y, z, pos);
-        if (finalRatio <= ratio)
+        float centreDistance = GetHypotenuse(x, y, z, pos);
+        if (centreDistance <= radius)
         {
-            // finalRatio is the centre's distance to itself, 0, so this always runs. It writes
+            // centreDistance is the centre's distance to itself, 0, so this always runs. It writes
             // back whatever miniDig left at the centre through SetBlockAndRecompute, unlike the
             // direct array writes in miniDig.
             Map.Instance.SetBlockAndRecompute(Map.Instance.GetBlock(x, y, z), new Vector3i(x, y, z));
@@ -205,10 +205,9 @@ public class TNTExplosions : MonoBehaviour
         return Mathf.Sqrt(xz * xz + _y * _y);
     }
 
-    //Misexpanded function for digging some blcok
+    //Digs one blasted cell: a plain dig, without sound or counts
     private void miniDig(Vector3i pos)
     {
-        //Travel through the code expanding every origina, plain old dig
         BlockData source = Map.Instance.GetBlock(pos);
         BlockInMap blockInMap = Map.Instance.GetBlockInMap(pos);
 
