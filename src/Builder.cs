@@ -421,13 +421,13 @@ public class Builder : MonoBehaviour {
 
         int posX1, posY1, posZ1, posX2, posY2, posZ2;
 
-        posX1 = firstB.chunkPosition.x * 16 + firstB.localPosition.x;
-        posY1 = firstB.chunkPosition.y * 16 + firstB.localPosition.y;
-        posZ1 = firstB.chunkPosition.z * 16 + firstB.localPosition.z;
+        posX1 = firstB.chunkPosition.x * Chunk.SIZE + firstB.localPosition.x;
+        posY1 = firstB.chunkPosition.y * Chunk.SIZE + firstB.localPosition.y;
+        posZ1 = firstB.chunkPosition.z * Chunk.SIZE + firstB.localPosition.z;
 
-        posX2 = secondB.chunkPosition.x * 16 + secondB.localPosition.x;
-        posY2 = secondB.chunkPosition.y * 16 + secondB.localPosition.y;
-        posZ2 = secondB.chunkPosition.z * 16 + secondB.localPosition.z;
+        posX2 = secondB.chunkPosition.x * Chunk.SIZE + secondB.localPosition.x;
+        posY2 = secondB.chunkPosition.y * Chunk.SIZE + secondB.localPosition.y;
+        posZ2 = secondB.chunkPosition.z * Chunk.SIZE + secondB.localPosition.z;
 
         bool invertAnchorage = false;
 

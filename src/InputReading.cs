@@ -26,9 +26,9 @@ public class InputReading : MonoBehaviour
 	// Update is called once per frame
 	void Update ()
 	{
-		// Leaving the import tool (left index 3) or the export tool (index 2) closes its window
+		// Leaving the import tool or the export tool closes its window
 		// and hands input back to the game.
-		if (toolBarLeftFocus != 3)
+		if (toolBarLeftFocus != (int)MapEditor.ToolBarLeftTools.import)
 		{
 			if (mapEditor.showImportGUI)
 			{
@@ -36,7 +36,7 @@ public class InputReading : MonoBehaviour
 				mapEditor.InputToGame();
 			}
 		}
-		if (toolBarLeftFocus != 2)
+		if (toolBarLeftFocus != (int)MapEditor.ToolBarLeftTools.export)
 		{
 			if (mapEditor.showExportGUI)
 			{
@@ -76,17 +76,17 @@ public class InputReading : MonoBehaviour
 		{
 			mapEditor.showToolBarLeft = !mapEditor.showToolBarLeft;
 			if (mapEditor.showToolBarLeft)
-				focus = 0;
+				focus = (int)MapEditor.ToolBar.left;
 		}
 		else if (Input.GetKeyDown(KeyCode.R))
 		{
 			mapEditor.showToolBarRight = !mapEditor.showToolBarRight;
 			if (mapEditor.showToolBarRight)
-				focus = 2;
+				focus = (int)MapEditor.ToolBar.right;
 		}
 		else if (Input.GetKeyDown(KeyCode.Tab))
 		{
-			// Tab may push focus past 2; the wrap logic below brings it back to 0.
+			// Tab may push focus past the right bar; the wrap logic below brings it back to the left one.
 			focus ++;
 		}
 
@@ -195,7 +195,7 @@ public class InputReading : MonoBehaviour
 			}
 			mapEditor.legendTime = 2.0f;
 		}
-		if (toolBarLeftFocus == 3)
+		if (toolBarLeftFocus == (int)MapEditor.ToolBarLeftTools.import)
 		{
 			if (Input.GetKeyDown (KeyCode.V))
 			{
@@ -217,18 +217,18 @@ public class InputReading : MonoBehaviour
 		#region Interacting between toolbars
 
 		// Skips hidden toolbars. The wrap check is repeated because skipping the right bar can
-		// push focus to 3, and skipping the left bar can land on 1. Focus 1 is the blocks bar,
-		// which is never skipped.
-		if (focus == 0 && !mapEditor.showToolBarLeft)
+		// push focus past it, and skipping the left bar can land on the blocks bar, which is
+		// never skipped.
+		if (focus == (int)MapEditor.ToolBar.left && !mapEditor.showToolBarLeft)
 			focus++;
-		if (focus > 2)
-			focus = 0;
-		if (focus == 2 && !mapEditor.showToolBarRight)
+		if (focus > (int)MapEditor.ToolBar.right)
+			focus = (int)MapEditor.ToolBar.left;
+		if (focus == (int)MapEditor.ToolBar.right && !mapEditor.showToolBarRight)
 			focus++;
-		if (focus > 2)
-			focus = 0;
+		if (focus > (int)MapEditor.ToolBar.right)
+			focus = (int)MapEditor.ToolBar.left;
 
-		if (focus != 1)
+		if (focus != (int)MapEditor.ToolBar.blocks)
 		{
 			// The blocks bar accepts input only while it has focus.
 			MapEditor.unableBlocksBar = true;
@@ -241,7 +241,7 @@ public class InputReading : MonoBehaviour
 
 		#region toolBarsTools
 
-		if (focus == 0)
+		if (focus == (int)MapEditor.ToolBar.left)
 		{
 			int before = toolBarLeftFocus;
 
@@ -262,7 +262,7 @@ public class InputReading : MonoBehaviour
 			if (toolBarLeftFocus >= mapEditor.toolBarLeftIcons.Length)
 				toolBarLeftFocus = mapEditor.toolBarLeftIcons.Length - 1;
 			
-			if (toolBarLeftFocus == 3)
+			if (toolBarLeftFocus == (int)MapEditor.ToolBarLeftTools.import)
 			{
 				// Import data is read only when switching to the import tool, not on every frame
 				// it stays selected.
@@ -273,7 +273,7 @@ public class InputReading : MonoBehaviour
 			}
 		}
 
-		if (focus == 2)
+		if (focus == (int)MapEditor.ToolBar.right)
 		{
 			int before = toolBarRightFocus;
 

@@ -60,7 +60,7 @@ public class MapEditor : MonoBehaviour
 		Debug.Log("no se ejecuta");
 		showToolBarLeft = true;
 		showToolBarRight = true;
-		inputReading.focus = 0;
+		inputReading.focus = (int)ToolBar.left;
 		builder = (Builder)GameObject.FindObjectOfType(typeof(Builder));
 		characterInputController = (CharacterInputController)GameObject.FindObjectOfType(typeof(CharacterInputController));
 		newSave = true;
@@ -127,7 +127,7 @@ public class MapEditor : MonoBehaviour
 				GUI.DrawTexture(new Rect(3, 10 + inputReading.toolBarLeftFocus*step + (step-12)/2, 12, 12), arrow);
 				GUI.DrawTexture(new Rect(16, 10 + i*step+(step-iconSize)/2, iconSize, iconSize), toolBarLeftIcons[i]);
 			}
-			if(inputReading.focus!=0)
+			if(inputReading.focus!=(int)ToolBar.left)
 				GUI.Box(new Rect(0, 0, 77, 600), string.Empty);
 		}
 		
@@ -141,12 +141,12 @@ public class MapEditor : MonoBehaviour
 				GUI.DrawTexture(new Rect(873, inputReading.toolBarRightFocus*step+12, 12, 12), arrow);
 				GUI.Label(new Rect(888, i*step, 154, step), selectionTypes[i], StyleSet.Instance.mapEditor);
 			}
-			if(inputReading.focus!=2)
+			if(inputReading.focus!=(int)ToolBar.right)
 				GUI.Box(new Rect(870, 0, 154, 450), string.Empty);
 		}
 		
 		//Barra Inferior
-		if(inputReading.focus!=1)
+		if(inputReading.focus!=(int)ToolBar.blocks)
 			GUI.Box(new Rect(350, 510, 344, 90), string.Empty);
 		
 		//texto flotante (un cuadradito que aparece encima del modelo)

@@ -29,7 +29,7 @@ public class SelectionRendering : MonoBehaviour {
 		UpdateSelectedBlockPos ();
 		actualSelectionSize = selectionSize;
 		actualSelectionPos = selectionPos;
-		if ( inputReading.toolBarLeftFocus == 3 ) {
+		if ( inputReading.toolBarLeftFocus == (int)MapEditor.ToolBarLeftTools.import ) {
 			UpdateSelectionInitPoint(true);
 		}
 		else if ( baseSelectionOnChunk ) {
@@ -73,25 +73,25 @@ public class SelectionRendering : MonoBehaviour {
 			selectionSize = new Vector3i(1, 1, 1);
 		}
 		if ( inputReading.toolBarRightFocus == BlockInterface.BlockSelectionType.CHUNKSURFACETHROUGH ){ // Chunk Surface X
-			selectionSize = new Vector3i(16, 1, 1);
+			selectionSize = new Vector3i(Chunk.SIZE, 1, 1);
 		}
 		if ( inputReading.toolBarRightFocus == BlockInterface.BlockSelectionType.CHUNKCOLUMNSQUARETHROUGH ){ // Chunk Z
-			selectionSize = new Vector3i(1, 1, 16);
+			selectionSize = new Vector3i(1, 1, Chunk.SIZE);
 		}
 		if ( inputReading.toolBarRightFocus == BlockInterface.BlockSelectionType.CHUNKCOLUMNSQUARE ){ // Chunk Y
-			selectionSize = new Vector3i(1, 16, 1);
+			selectionSize = new Vector3i(1, Chunk.SIZE, 1);
 		}
 		if ( inputReading.toolBarRightFocus == BlockInterface.BlockSelectionType.CHUNKSURFACE ){ // Chunk XZ
-			selectionSize = new Vector3i(16, 1, 16);
+			selectionSize = new Vector3i(Chunk.SIZE, 1, Chunk.SIZE);
 		}
 		if ( inputReading.toolBarRightFocus == BlockInterface.BlockSelectionType.CHUNKYSURFACE ){ // Chunk XY
-			selectionSize = new Vector3i(16, 16, 1);
+			selectionSize = new Vector3i(Chunk.SIZE, Chunk.SIZE, 1);
 		}
 		if ( inputReading.toolBarRightFocus == BlockInterface.BlockSelectionType.CHUNKXSURFACE) { // Chunk ZY
-			selectionSize = new Vector3i(1, 16, 16);
+			selectionSize = new Vector3i(1, Chunk.SIZE, Chunk.SIZE);
 		}
 		if ( inputReading.toolBarRightFocus == BlockInterface.BlockSelectionType.CHUNK ){ // Chunk
-			selectionSize = new Vector3i(16, 16, 16);
+			selectionSize = new Vector3i(Chunk.SIZE, Chunk.SIZE, Chunk.SIZE);
 		}
 	}
 	void UpdateChunkBasedSelection() {
@@ -100,30 +100,30 @@ public class SelectionRendering : MonoBehaviour {
 		float z = selectedBlockPos.z - 0.5f;
 		BlockInMap pos = Map.Instance.GetBlockInMap(new Vector3i((int)selectedBlockPos.x, (int)selectedBlockPos.y, (int)selectedBlockPos.z));
 		if ( inputReading.toolBarRightFocus == BlockInterface.BlockSelectionType.CHUNKSURFACETHROUGH ){ // Chunk Surface X
-			x = pos.chunkPosition.x * 16f - 0.5f;
+			x = pos.chunkPosition.x * Chunk.SIZE - 0.5f;
 		}
 		if ( inputReading.toolBarRightFocus == BlockInterface.BlockSelectionType.CHUNKCOLUMNSQUARETHROUGH ){ // Chunk Z
-			z = pos.chunkPosition.z * 16f - 0.5f;
+			z = pos.chunkPosition.z * Chunk.SIZE - 0.5f;
 		}
 		if ( inputReading.toolBarRightFocus == BlockInterface.BlockSelectionType.CHUNKCOLUMNSQUARE ){ // Chunk Y
-			y = pos.chunkPosition.y * 16f - 0.5f;
+			y = pos.chunkPosition.y * Chunk.SIZE - 0.5f;
 		}
 		if ( inputReading.toolBarRightFocus == BlockInterface.BlockSelectionType.CHUNKSURFACE ){ // Chunk XZ
-			x = pos.chunkPosition.x * 16f - 0.5f;
-			z = pos.chunkPosition.z * 16f - 0.5f;
+			x = pos.chunkPosition.x * Chunk.SIZE - 0.5f;
+			z = pos.chunkPosition.z * Chunk.SIZE - 0.5f;
 		}
 		if ( inputReading.toolBarRightFocus == BlockInterface.BlockSelectionType.CHUNKYSURFACE ){ // Chunk XY
-			x = pos.chunkPosition.x * 16f - 0.5f;
-			y = pos.chunkPosition.y * 16f - 0.5f;
+			x = pos.chunkPosition.x * Chunk.SIZE - 0.5f;
+			y = pos.chunkPosition.y * Chunk.SIZE - 0.5f;
 		}
 		if ( inputReading.toolBarRightFocus == BlockInterface.BlockSelectionType.CHUNKXSURFACE ){ // Chunk ZY
-			z = pos.chunkPosition.z * 16f - 0.5f;
-			y = pos.chunkPosition.y * 16f - 0.5f;
+			z = pos.chunkPosition.z * Chunk.SIZE - 0.5f;
+			y = pos.chunkPosition.y * Chunk.SIZE - 0.5f;
 		}
 		if ( inputReading.toolBarRightFocus == BlockInterface.BlockSelectionType.CHUNK ){ // Chunk
-			x = pos.chunkPosition.x * 16f - 0.5f;
-			y = pos.chunkPosition.y * 16f - 0.5f;
-			z = pos.chunkPosition.z * 16f - 0.5f;
+			x = pos.chunkPosition.x * Chunk.SIZE - 0.5f;
+			y = pos.chunkPosition.y * Chunk.SIZE - 0.5f;
+			z = pos.chunkPosition.z * Chunk.SIZE - 0.5f;
 		}
 		mapEditor.selectionInitPoint = new Vector3(x, y, z);
 	}
